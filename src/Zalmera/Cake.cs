@@ -1,0 +1,41 @@
+using UnityEngine;
+
+namespace Zalmera {
+	/// <summary>
+	/// Cake that smears the character's mouth each time a bite lowers its state.
+	/// </summary>
+	public class Cake : MonoBehaviour {
+
+		private PickController pc;
+		private int lastState;
+
+		void Start () {
+			pc = GetComponent<PickController>();
+			pc.OnMouseDragCollHit += HandleDragCollHit;
+			pc.OnWasAccepted += HandleWasAccepted;
+			pc.OnMouseDown += HandleMouseDown;
+			lastState = GetComponent<FoodElement>().currentState;
+		}
+
+		void HandleDragCollHit (Container cont) {
+			// Smear only once per new state, and not while the cake is still at its last state.
+			if(cont.tagName == TagName.CharMouth && 
+			   GetComponent<FoodElement>().currentState < GetComponent<FoodElement>().foodStates.Count - 1 &&
+			   lastState != GetComponent<FoodElement>().currentState) {
+				lastState = GetComponent<FoodElement>().currentState;
+				cont.transform.parent.GetComponentInChildren<CakeSmut>().IsOn = true;
+			}
+		}
+
+		void HandleWasAccepted (Container cont) {
+			if(cont.tagName == TagName.Plate) {
+				transform.localEulerAngles = new Vector3(0, 0, -15);
+				transform.localPosition = new Vector3(-0.02f, 0.36f, 0);
+			}
+		}
+
+		void HandleMouseDown () {
+			transform.localEulerAngles = Vector3.zero;
+		}
+	}
+}

@@ -1,0 +1,71 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace Zalmera {
+	/// <summary>
+	/// Cycles the mission picture with two buttons, wrapping through indices 0 to 3.
+	/// </summary>
+	public class ScreenChanging : MonoBehaviour {
+
+		public PickController leftButton;
+		public PickController rightButton;
+		public SpriteRenderer picturesRenderer;
+		public List<Sprite> missions;
+		public List<Sprite> missionsRed;
+
+		public List<Sprite> missionsGarage;
+		public List<Sprite> missionsRedGarage;
+
+		public List<Scene.Type> missionsScenes;
+		public int numerator;
+
+		public SpriteRenderer garagePanel;
+		public int garagePanelNumerator;
+
+		void Start () {
+		
+			leftButton.OnMouseDown += HandleMouseDownLeft;
+			leftButton.OnMouseUp += HandleMouseUpLeft;
+
+			rightButton.OnMouseDown += HandleMouseDownRight;
+			rightButton.OnMouseUp += HandleMouseUpRight;
+		}
+	
+		void HandleMouseDownLeft () {
+			// Child 0 is the idle button image and child 1 the pressed one.
+			leftButton.transform.GetChild(0).gameObject.SetActive(false);
+			leftButton.transform.GetChild(1).gameObject.SetActive(true);
+
+			numerator--;
+			// Wrap from 0 back to 3; missions needs at least 4 sprites.
+			if(numerator < 0) {
+				numerator = 3;
+			}
+			picturesRenderer.sprite = missions[numerator];
+		}
+
+		void HandleMouseUpLeft () {
+			leftButton.transform.GetChild(0).gameObject.SetActive(true);
+			leftButton.transform.GetChild(1).gameObject.SetActive(false);
+		}
+
+		void HandleMouseDownRight () {
+			rightButton.transform.GetChild(0).gameObject.SetActive(false);
+			rightButton.transform.GetChild(1).gameObject.SetActive(true);
+
+			numerator++;
+			// Wrap from 3 back to 0.
+			if(numerator > 3) {
+				numerator = 0;
+			}
+			picturesRenderer.sprite = missions[numerator];
+		}
+
+		void HandleMouseUpRight () {
+			rightButton.transform.GetChild(0).gameObject.SetActive(true);
+			rightButton.transform.GetChild(1).gameObject.SetActive(false);
+		}
+}
+
+
+}

@@ -11,5 +11,6 @@ public class YoutubeEasyMovieTexture : MonoBehaviour {
 	}
 
 	public void LoadYoutubeInTexture(){
+		GetComponent<MediaPlayerCtrl>().Load(YoutubeVideo.Instance.RequestVideo(youtubeVideoIdOrUrl, 720));
 	}
 }

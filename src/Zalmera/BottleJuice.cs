@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Zalmera {
 
 	/// <summary>
-	/// Pours juice into a glass one state per second, its own liquidState counting up from 0 and
+	/// Pours juice into a glass one state per second, its own liquidState counting up from currentState and
 	/// stopping at 4.
 	/// </summary>
 	public class BottleJuice : MonoBehaviour {
@@ -27,6 +27,7 @@ namespace Zalmera {
 
 		void Start () {
 			pc = GetComponent<PickController>();
+			SetStageto(currentState);
 
 			pc.OnMouseDragCollHit += HandeDragColHit;
 			pc.OnMouseDragNoCollHit += Reset;

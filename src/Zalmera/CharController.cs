@@ -33,6 +33,7 @@ namespace Zalmera
             GIRL,
             BABYBOY,
             BABAYGIRL,
+            NONE = DAD, MAN = DAD,
         }
         
         public float MenuOffset;    
@@ -788,9 +789,9 @@ namespace Zalmera
 
             if (cz != null)
             {
-                // A seat counts only when it is single-occupancy and empty. A sleeping area always
+                // A seat counts only when it is single-occupancy and otherwise empty. A sleeping area always
                 // gives sleeping, even if it is occupied.
-                if (cz.tagName == TagName.SittingArea && !cz.AcceptMultipleObj && cz.transform.childCount == 0)
+                if (cz.tagName == TagName.SittingArea && !cz.AcceptMultipleObj && cz.transform.childCount == 1)
                 {
                     ChangeStance(StanceTypes.SITTING);
                 }

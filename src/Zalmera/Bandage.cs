@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zalmera
+{
+    // Marks a bandage worn by a figure.
+    public class Bandage : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zalmera
+{
+    // Marks a figure's bubble emitter.
+    public class BubbleEmiting : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Zalmera
+{
+    public class FollowMouseFiretruckBucket : MonoBehaviour
+    {
+    }
+}

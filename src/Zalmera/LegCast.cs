@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zalmera
+{
+    // Marks a leg cast worn by a figure.
+    public class LegCast : MonoBehaviour
+    {
+    }
+}

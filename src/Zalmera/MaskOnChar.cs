@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zalmera
+{
+    // Marks a figure's face-mask slot (its object carries the Container).
+    public class MaskOnChar : MonoBehaviour
+    {
+    }
+}

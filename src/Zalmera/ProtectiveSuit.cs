@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zalmera
+{
+    // Marks a protective suit worn by a figure.
+    public class ProtectiveSuit : MonoBehaviour
+    {
+    }
+}

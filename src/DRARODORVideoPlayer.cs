@@ -278,7 +278,7 @@ public class DRARODORVideoPlayer : MonoBehaviour
             case enumPlaylistMode.AllRepeat:
                 // AllOnce stops after the last index. AllRepeat advances, and the CurrentVideo
                 // setter wraps the index to 0.
-                if (playlistMode == enumPlaylistMode.AllOnce && CurrentVideo >= (videos.Count - 1))
+                if (playlistMode == enumPlaylistMode.AllOnce && CurrentVideo >= ((allowedLength < videos.Count && allowedLength > 0) ? allowedLength : videos.Count) - 1)
                 {
                     break;
                 }

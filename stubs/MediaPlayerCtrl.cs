@@ -69,8 +69,7 @@ public class MediaPlayerCtrl : MonoBehaviour
             using (TagLib.File clip = TagLib.File.Create(file)) length = (float)clip.Properties.Duration.TotalSeconds;
             return null;
         }
-        catch (HttpRequestException) { return MEDIAPLAYER_ERROR.MEDIA_ERROR_IO; }
-        catch (Exception) { return MEDIAPLAYER_ERROR.MEDIA_ERROR_MALFORMED; }
+        catch (Exception e) { return e is TagLib.CorruptFileException || e is TagLib.UnsupportedFormatException ? MEDIAPLAYER_ERROR.MEDIA_ERROR_MALFORMED : MEDIAPLAYER_ERROR.MEDIA_ERROR_IO; }
         finally { if (temp != null) File.Delete(temp); }
     }
 

@@ -59,11 +59,11 @@ public class FoodTests : SceneTest, System.IDisposable
         grill.burningCoal = Img("burn");
         grill.ps = grill.gameObject.AddComponent<ParticleSystem>();
         grill.sound1 = Clip("s");
-        var bbq = Item<Bbq>("meat", plate.transform);
+        var fe = Item<FoodElement>("meat", plate.transform);
+        var bbq = fe.gameObject.AddComponent<Bbq>();
         var sr = Sr(bbq.gameObject, Img("raw"));
         bbq.halfCooked = Img("half");
         bbq.fullCooked = Img("full");
-        var fe = bbq.gameObject.AddComponent<FoodElement>();
         fe.foodSprite = sr;
         fe.foodStates = Imgs(3);
         fe.currentState = 2;

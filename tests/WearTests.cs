@@ -7,8 +7,9 @@ using CT = Zalmera.CharController.CharacterType;
 using D = UnityEngine.EngineDriver;
 
 // Alarm, binoculars, helmets, casts, speaker and radio, vehicle flashers.
-public class WearTests : SceneTest
+public class WearTests : SceneTest, System.IDisposable
 {
+    public void Dispose() { Assert.Empty(D.Errors); }
     readonly SoundManager sm;
     static readonly Vector2 Away = new Vector2(3, -4), Hat = new Vector2(0, 4.6f), Glasses = new Vector2(0, 4), Left = new Vector2(1, 3), Right = new Vector2(-1, 3);
 
@@ -162,7 +163,7 @@ public class WearTests : SceneTest
         for (int i = 0; i < 300; i++, D.Step()) closed |= b.eyes.sprite == bl.closedEyes;
         Assert.True(closed);
 
-        Put(Glasses, Right);
+        Put(b.transform.position, Right);
         Assert.Equal(-1, b.transform.localScale.x);
         Assert.True(b.onShelf.enabled && !b.inHand.enabled && !b.eyes.enabled);
         D.Run(6);
@@ -189,7 +190,7 @@ public class WearTests : SceneTest
         Assert.Null(mask.transform.parent);
         Assert.True(f.Glasess.container.DoNotAcceptAnything);
         Assert.Equal(-0.24f, vizor.transform.localPosition.y, 3);
-        Put(Hat, Away);
+        Put(vizor.transform.position, Away);
         Assert.False(f.Glasess.container.DoNotAcceptAnything);
 
         Put(new Vector2(6, 0), Hat);
@@ -224,7 +225,7 @@ public class WearTests : SceneTest
 
         D.Drag(new Vector2(0, 2), new Vector2(-6, 3));
         Assert.Equal(40, cast.transform.eulerAngles.z, 2);
-        D.PointerMove(new Vector2(-6, -3));
+        D.PointerMove(new Vector2(-6, 8));
         D.Step();
         Assert.Equal(0, cast.transform.eulerAngles.z, 2);
     }

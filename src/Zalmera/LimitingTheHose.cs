@@ -14,6 +14,7 @@ namespace Zalmera
             pc.OnWasAccepted += HandleWasAccepted;
             pc.OnWasRemoved += HandleLeftHolder;
             pc.OnWasDiscarded += HandleLeftHolder;
+            pc.OnMouseDrag += Update;
         }
 
         void Update()

@@ -21,8 +21,8 @@ namespace Zalmera
         public bool onFreezeLayer;
 
         static readonly List<PickController> all = new List<PickController>();
-        private Collider2D pickArea;
-        private Vector3 pickMin, pickMax;
+        private Collider2D[] colliders;
+        private Bounds[] pickAreas;
         private SpriteRenderer[] sprites;
         private int[] orders;
         private string[] layers;
@@ -70,15 +70,11 @@ namespace Zalmera
             Destroy(gameObject);
         }
 
-        // The pick area is the collider's box around the pivot, read again here after a change.
+        // The pick areas are the colliders' boxes around the pivot, read again here after a change.
         public void RecalculateBounds()
         {
-            pickArea = GetComponent<Collider2D>();
-            if (!pickArea)
-                return;
-            Bounds b = pickArea.bounds;
-            pickMin = b.min - transform.position;
-            pickMax = b.max - transform.position;
+            colliders = GetComponents<Collider2D>();
+            pickAreas = Array.ConvertAll(colliders, c => new Bounds((Vector2)(c.bounds.center - transform.position), c.bounds.size));
         }
 
         // Distances from the pivot to the sprites' left, right, bottom and top edges.
@@ -128,10 +124,12 @@ namespace Zalmera
 
         bool Hit(Vector2 p)
         {
-            if (!this || !enabled || !gameObject.activeInHierarchy || !pickArea || !pickArea.enabled)
+            if (!this || colliders == null || !enabled || !gameObject.activeInHierarchy)
                 return false;
-            Vector3 d = (Vector3)p - transform.position;
-            return d.x >= pickMin.x && d.x <= pickMax.x && d.y >= pickMin.y && d.y <= pickMax.y;
+            for (int i = 0; i < colliders.Length; i++)
+                if (colliders[i] && colliders[i].enabled && pickAreas[i].Contains(p - (Vector2)transform.position))
+                    return true;
+            return false;
         }
 
         (int, int) Rank()

@@ -72,8 +72,9 @@ static class Program
 
     static void Show(string what, Action act)
     {
+        Console.WriteLine("> " + what);
         act();
-        Console.WriteLine($"[t={Time.time:0.00}s] {what}");
+        Console.WriteLine($"  at {Time.time:0.00} s:");
         foreach (var w in watched)
         {
             string now = Read(w.Value);

@@ -9,7 +9,7 @@ using D = UnityEngine.EngineDriver;
 // Alarm, binoculars, helmets, casts, speaker and radio, vehicle flashers.
 public class WearTests : SceneTest, System.IDisposable
 {
-    public void Dispose() { Assert.Empty(D.Errors); }
+    public void Dispose() { if (D.Errors.Count > 0) throw new System.Exception(D.Errors[0]); }
     readonly SoundManager sm;
     static readonly Vector2 Away = new Vector2(3, -4), Hat = new Vector2(0, 4.6f), Glasses = new Vector2(0, 4), Left = new Vector2(1, 3), Right = new Vector2(-1, 3);
 

@@ -34,7 +34,6 @@ static class Program
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
-    // Blank placeholders for the art and sound a scene would bring.
     static Sprite Img(string name)
     {
         Sprite s = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
@@ -51,7 +50,6 @@ static class Program
 
     static byte[] Box(string type, byte[] body) => BitConverter.GetBytes(body.Length + 8).Reverse().Concat(Encoding.ASCII.GetBytes(type)).Concat(body).ToArray();
 
-    // A blank one-second MP4: ftyp, then moov with an mvhd giving the duration (1000 units of 1/1000 s).
     static string BlankVideo()
     {
         var mvhd = new byte[100];
@@ -88,7 +86,6 @@ static class Program
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         sound = Add<SoundManager>("SoundManager");
-        // Managers the scripts look up.
         Add<InputManager>("InputManager");
         Add<GameManager>("GameManager");
         Add<EventsManager>("EventsManager");
@@ -103,7 +100,6 @@ static class Program
         var layout = Add<MenuLayout>("characters menu", menu.transform, 0, -4);
         menu.layouts.Add(layout);
 
-        // The alarm button (its twins in the other rooms are off screen) with its lamps, blinking light, radar, bell, garage speaker and go button.
         var alarm = Tappable<AlarmButton>("alarm button", -8, 1);
         alarm.controlRoomPc = alarm.GetComponent<PickController>();
         alarm.restRoomPc = Tappable<PickController>("rest room alarm button", 30, 1);
@@ -135,7 +131,6 @@ static class Program
         alarm.garageSpeaker.gameObject.AddComponent<SpeakerSound>().sound = Clip("speaker call");
         alarm.letGoToMssionButton = Go("go button").transform;
 
-        // A chair, a light switch with its chandelier, a sofa and a bed.
         var chair = Tappable<Chair>("chair", -3, 1);
         var chairAnim = chair.gameObject.AddComponent<Animator>();
         var sw = Tappable<LightSwitchController>("light switch", 8, 1);
@@ -152,7 +147,6 @@ static class Program
             seat.gameObject.AddComponent<BoxCollider2D>();
         }
 
-        // One figure, built as its prefab is: body, every wear slot, outfit, eyes, and a visibility watcher.
         var fig = Go("dad", null, 0, 1);
         fig.AddComponent<SpriteRenderer>();
         fig.AddComponent<PolygonCollider2D>();
@@ -188,7 +182,6 @@ static class Program
         dad.visibilityPrefab.AddComponent<Visibiliti>();
         dad.visibilityPrefab.SetActive(false);
 
-        // The video surface, playing a blank clip over and over.
         var yt = Add<YoutubeVideo>("YoutubeStreamManager");
         yt.ytBadLink = new Texture2D(1, 1) { name = "bad link" };
         yt.ytNetConn = new Texture2D(1, 1) { name = "no connection" };

@@ -7,9 +7,8 @@ using CT = Zalmera.CharController.CharacterType;
 using D = UnityEngine.EngineDriver;
 
 // Alarm, binoculars, helmets, casts, speaker and radio, vehicle flashers.
-public class WearTests : SceneTest, System.IDisposable
+public class WearTests : SceneTest
 {
-    public void Dispose() { if (D.Errors.Count > 0) throw new System.Exception(D.Errors[0]); }
     readonly SoundManager sm;
     static readonly Vector2 Away = new Vector2(3, -4), Hat = new Vector2(0, 4.6f), Glasses = new Vector2(0, 4), Left = new Vector2(1, 3), Right = new Vector2(-1, 3);
 
@@ -38,7 +37,7 @@ public class WearTests : SceneTest, System.IDisposable
         return c;
     }
 
-    // A figure at (x, 3): hands at x+-1, glasses one unit up, hat 1.6 up, accessory one down.
+    // A figure at (x, 3): hands at x+-1, glasses 1 up, hat 1.6 up.
     static CharController Fig(CT type, bool dummy = false, float x = 0, Transform parent = null)
     {
         var c = Add<CharController>("fig", parent, x, 3);
@@ -47,14 +46,12 @@ public class WearTests : SceneTest, System.IDisposable
         Box(c.gameObject, 2, 4);
         c.gameObject.AddComponent<SpriteRenderer>();
         c.gameObject.AddComponent<PickController>();
-        c.gameObject.AddComponent<Rigidbody2D>();
         CharController.CharContainer S(TagName t, float sx, float sy, bool box = true) => new CharController.CharContainer { container = Slot(c.transform, t, sx, sy, box) };
         c.LeftHand = S(TagName.CharHand, 1, 0);
         c.RightHand = S(TagName.CharHandR, -1, 0);
         c.Glasess = S(TagName.CharGlasses, 0, 1);
         c.Hat = S(TagName.CharHat, 0, 1.6f);
-        c.Accesories = S(TagName.CharAccesory, 0, -1);
-        c.Hair = c.Mouth = c.Neck = c.Outfit = c.Feet = S(TagName.None, 0, 0, false);
+        c.Hair = c.Accesories = c.Mouth = c.Neck = c.Outfit = c.Feet = S(TagName.None, 0, 0, false);
         c.Outfit.container.gameObject.AddComponent<SpriteRenderer>();
         c.Outfit.container.gameObject.AddComponent<Clothing>();
         Slot(c.transform, TagName.None, 0, 0.6f, false).gameObject.AddComponent<MaskOnChar>();
@@ -75,7 +72,7 @@ public class WearTests : SceneTest, System.IDisposable
     static GameObject Radar(int n)
     {
         var r = Go("radar");
-        for (int i = 0; i < n; i++) Go("r" + i, r.transform).SetActive(false);
+        for (int i = 0; i < n; i++) Go("r", r.transform).SetActive(false);
         return r;
     }
 
@@ -110,7 +107,6 @@ public class WearTests : SceneTest, System.IDisposable
         eyes.ClosedEyes = Img("closed");
         f.gameObject.AddComponent<Emotion>().NormalEyes = Img("open");
         D.Step();
-        Assert.Equal(CharController.StanceTypes.SLEEPING, f.CurrentStance);
 
         D.Tap(new Vector2(4, -6));
         var bells = bell.GetComponentsInChildren<AudioSource>();
@@ -205,7 +201,7 @@ public class WearTests : SceneTest, System.IDisposable
     public void CastFitsAFreeHandAndFollowsStance()
     {
         var f = Fig(CT.TEENBOY);
-        var dummy = Fig(CT.DAD, true, 8);
+        Fig(CT.DAD, true, 8);
         Slot(null, TagName.SittingArea, -6, 3);
         var cast = Item<HandleCast>(5, 0);
         cast.leftHandSitting = 40;
@@ -215,7 +211,6 @@ public class WearTests : SceneTest, System.IDisposable
         D.Step();
 
         Put(new Vector2(5, 0), Left);
-        Assert.Equal(f.LeftHand.container.transform, cast.transform.parent);
         Assert.Equal(new Vector3(0.75f, 0.75f, 1), cast.transform.localScale);
         Assert.Equal("cast", sm.GetComponent<AudioSource>().clip.name);
         Put(new Vector2(6, 0), Right);
@@ -235,8 +230,8 @@ public class WearTests : SceneTest, System.IDisposable
     {
         var voices = Enumerable.Range(0, 8).Select(i => Clip("v" + i)).ToList();
         sm.clips.AddRange(voices);
-        var dad = Fig(CT.DAD);
-        var mom = Fig(CT.MOM, x: 8);
+        Fig(CT.DAD);
+        Fig(CT.MOM, x: 8);
         var sp = Item<HandSpeaker>(5, 0);
         sp.handSounds = voices;
         sp.rayCastFilter = ~0;

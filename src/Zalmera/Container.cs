@@ -24,9 +24,9 @@ namespace Zalmera
             }
         }
 
-        internal bool Accepts(PickController p)
+        internal bool Accepts
         {
-            return !DoNotAcceptAnything && (AcceptMultipleObj || IsEmpty);
+            get { return !DoNotAcceptAnything && (AcceptMultipleObj || IsEmpty); }
         }
 
         public void Receive(PickController p)

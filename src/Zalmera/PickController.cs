@@ -202,7 +202,7 @@ namespace Zalmera
                 Container c = col.GetComponent<Container>();
                 if (!c || Owns(c.transform))
                     continue;
-                if (c.Accepts(this))
+                if (c.Accepts)
                     return c;
                 if (!any && !accepting)
                     any = c;

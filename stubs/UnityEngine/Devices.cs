@@ -29,13 +29,12 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100)
-            => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+            => new Sprite { rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
 
         public Bounds bounds
         {
@@ -60,7 +59,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) { Resize(width, height); }
         void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         public void Apply() { }
 
         // Reads the image's size from a PNG or JPEG header; drawing is not simulated, so the pixels stay blank.
@@ -94,11 +92,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
         public Shader shader { get; set; }
         public Texture mainTexture { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class Mesh : Object
@@ -115,23 +110,21 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool isPaused { get; private set; }
         public int particleCount { get; private set; }
-        public void Play() { isPlaying = true; isPaused = false; particleCount = 1; }
-        public void Pause() { if (isPlaying) isPaused = true; isPlaying = false; }
-        public void Stop() { isPlaying = isPaused = false; }
+        public void Play() { isPlaying = true; particleCount = 1; }
+        public void Pause() => isPlaying = false;
+        public void Stop() => isPlaying = false;
         public void Clear() => particleCount = 0;
     }
 
     public class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length => frequency == 0 ? 0 : (float)samples / frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            => new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
     }
 
     public class AudioSource : Behaviour
@@ -141,7 +134,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1;
         public bool loop { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying => playing && (loop || clip == null || Time.time - started < clip.length);
         public void Play() { playing = true; started = Time.time; }
         public void Stop() => playing = false;
@@ -151,7 +143,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public string CurrentState { get; private set; }
-        public float speed { get; set; } = 1;
         public void Play(string stateName) => CurrentState = stateName;
     }
 

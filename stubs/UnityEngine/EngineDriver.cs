@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         public static float FrameTime = 0.02f;
         public static readonly List<string> Errors = new List<string>();
-        public static readonly List<string> Logs = new List<string>();
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
@@ -27,7 +26,6 @@ namespace UnityEngine
             behaviours.Clear();
             doomed.Clear();
             Errors.Clear();
-            Logs.Clear();
             clock = 0;
             Time.time = Time.deltaTime = 0;
             Time.frameCount = 0;
@@ -211,7 +209,7 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None, A, S, Space, Escape }
+    public enum KeyCode { None, A, S }
 
     public static class Input
     {
@@ -245,16 +243,9 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Write("", message);
-        public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogError(object message) => Write("Error: ", message);
+        public static void Log(object message) => Console.WriteLine(message);
+        public static void LogError(object message) => Console.WriteLine("Error: " + message);
         public static void LogException(Exception e) => EngineDriver.LogException(e);
-
-        static void Write(string kind, object message)
-        {
-            EngineDriver.Logs.Add(kind + message);
-            Console.WriteLine(kind + message);
-        }
     }
 
     public class YieldInstruction { }

@@ -26,18 +26,11 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object o) => o is Object ob ? this == ob : o == null && !Alive(this);
         public override int GetHashCode() => id;
-        public int GetInstanceID() => id;
         public override string ToString() => name;
 
         public static void Destroy(Object obj, float t = 0) { if (obj) EngineDriver.QueueDestroy(obj, t); }
         public static void DontDestroyOnLoad(Object obj) { }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            Transform t = Source(original).transform;
-            return Instantiate(original, t.position, t.rotation, parent);
-        }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
@@ -112,8 +105,6 @@ namespace UnityEngine
             }
             return v;
         }
-
-        public static T FindObjectOfType<T>() where T : Object => EngineDriver.objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
     }
 
     public class GameObject : Object
@@ -204,9 +195,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type t) => gameObject.GetComponent(t);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -216,7 +205,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class Coroutine : YieldInstruction
@@ -243,7 +231,6 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopCoroutine(Coroutine c) { if (c == null) return; c.done = true; coroutines.Remove(c); }
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines) c.done = true;
@@ -253,7 +240,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => invokes.Add(new KeyValuePair<string, float>(methodName, Time.time + time));
         public void CancelInvoke() => invokes.Clear();
         public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.Key == methodName);
-        public bool IsInvoking(string methodName) => invokes.Any(i => i.Key == methodName);
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -269,7 +255,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public Transform root => parentField == null ? this : parentField.root;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -321,7 +306,6 @@ namespace UnityEngine
         }
 
         public void Translate(float x, float y, float z) => position += rotation * new Vector3(x, y, z);
-        public void Translate(Vector3 v) => Translate(v.x, v.y, v.z);
     }
 
     public class RectTransform : Transform

@@ -12,7 +12,6 @@ namespace UnityEngine
         internal virtual Vector2[] Corners() => new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, 0.5f) };
         public Bounds bounds => Bounds.Around(Corners().Select(p => transform.TransformPoint(p + offset)).ToArray());
         public bool OverlapPoint(Vector2 point) => bounds.Contains(point);
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
     }
 
     public class BoxCollider2D : Collider2D
@@ -30,22 +29,17 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public bool isKinematic { get; set; }
-        public Vector2 velocity { get; set; }
-        public float gravityScale { get; set; } = 1;
     }
 
     public class Collision2D
     {
         public Collision2D(GameObject other) { gameObject = other; }
         public GameObject gameObject { get; }
-        public Transform transform => gameObject.transform;
-        public Collider2D collider => gameObject.GetComponent<Collider2D>();
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform => collider == null ? null : collider.transform;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
@@ -69,13 +63,12 @@ namespace UnityEngine
             foreach (Collider2D c in Colliders(layerMask))
             {
                 float? t = Enter(c.bounds, origin, dir, distance > 0 && dir.magnitude > 0 ? distance : 0);
-                if (t.HasValue) hits.Add(new RaycastHit2D { collider = c, distance = t.Value, point = origin + dir * t.Value });
+                if (t.HasValue) hits.Add(new RaycastHit2D { collider = c, distance = t.Value });
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
         public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) => Colliders(layerMask).Where(c => c.OverlapPoint(point)).ToArray();
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => OverlapPointAll(point, layerMask).FirstOrDefault();
 
         // Where a ray starting at o enters the box (0 when it starts inside), within distance.
         static float? Enter(Bounds b, Vector2 o, Vector2 d, float distance)

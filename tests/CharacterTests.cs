@@ -119,7 +119,6 @@ public class CharacterTests : SceneTest
         Assert.Null(c.transform.parent);
         Assert.Equal("General Drop Sound", snd.clip.name);
         Assert.Equal(new[] { S.SITTING, S.STANDING, S.SLEEPING, S.STANDING }, states);
-        Assert.Empty(EngineDriver.Errors);
     }
 
     [Fact]
@@ -157,7 +156,6 @@ public class CharacterTests : SceneTest
         Drop(30, 1, 30, -4);
         Assert.False(c.gameObject.activeSelf);
         Assert.Equal(layout.transform, c.transform.parent);
-        Assert.Empty(EngineDriver.Errors);
     }
 
     [Fact]
@@ -177,6 +175,5 @@ public class CharacterTests : SceneTest
         Drop(5, 1, -1, 1);
         Assert.Equal(mom.LeftHand.container.transform, baby.transform.parent);
         Assert.Equal(330, baby.transform.eulerAngles.z, 3);
-        Assert.Empty(EngineDriver.Errors);
     }
 }

@@ -3,10 +3,9 @@ using UnityEngine;
 using Xunit;
 using Zalmera;
 
-public class FoodTests : SceneTest, System.IDisposable
+public class FoodTests : SceneTest
 {
     public FoodTests() { Add<InputManager>("in"); Add<SoundManager>("sm"); }
-    public void Dispose() => Assert.Empty(EngineDriver.Errors);
 
     static Vector2 P(float x, float y) => new Vector2(x, y);
     static void Move(Vector2 a, Vector2 b) { EngineDriver.Drag(a, b); EngineDriver.PointerUp(); EngineDriver.Step(); }

@@ -124,7 +124,6 @@ public class MissionTests : SceneTest
         Run(0.1f);
         At(T.Helipad);
         Assert.True(a.isOn);
-        Assert.Empty(Errors);
     }
 
     [Fact]
@@ -186,6 +185,5 @@ public class MissionTests : SceneTest
         Assert.Equal(13, go.came.position.x, 0.3f);
         Assert.Equal(-2, go.came.position.y);
         Assert.False(menu.isCameraMoving);
-        Assert.Empty(Errors);
     }
 }

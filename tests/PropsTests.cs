@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using Zalmera;
 
-public class PropsTests : SceneTest, System.IDisposable
+public class PropsTests : SceneTest
 {
     readonly SoundManager sm;
 
@@ -13,8 +13,6 @@ public class PropsTests : SceneTest, System.IDisposable
         Add<InputManager>("input");
         sm = Add<SoundManager>("sound");
     }
-
-    public void Dispose() => Assert.Empty(EngineDriver.Errors);
 
     AudioClip Snd(string name, float seconds = 1)
     {

@@ -3,10 +3,12 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Small scene builders for the tests; each test class starts from an empty scene.
-public abstract class SceneTest
+// Small scene builders for the tests; each test class starts from an empty scene, and a test fails when a script threw.
+public abstract class SceneTest : System.IDisposable
 {
     protected SceneTest() { EngineDriver.Reset(); }
+
+    public void Dispose() => Assert.Empty(EngineDriver.Errors);
 
     protected static GameObject Go(string name, Transform parent = null, float x = 0, float y = 0)
     {

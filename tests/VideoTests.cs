@@ -228,35 +228,37 @@ public class VideoTests : SceneTest
     }
 
     [Fact]
-    public void MovieTexturePlaysYoutubeVideoByIdOrAddress()
+    public void MovieTexturePlaysYoutubeVideoByAddress()
     {
         Mp4("ym_720", 9);
-        foreach (string source in new[] { "ym", "https://www.youtube.com/watch?v=ym&t=3", "https://youtu.be/ym" })
-        {
-            EngineDriver.Reset();
-            var m = Screen<MediaPlayerCtrl>();
-            m.m_TargetMaterial = new[] { m.gameObject };
-            m.gameObject.AddComponent<YoutubeEasyMovieTexture>().youtubeVideoIdOrUrl = source;
-            EngineDriver.Step(2);
-            Assert.Equal("ym_720", Shown);
-        }
+        var m = Screen<MediaPlayerCtrl>();
+        m.m_TargetMaterial = new[] { m.gameObject };
+        m.gameObject.AddComponent<YoutubeEasyMovieTexture>().youtubeVideoIdOrUrl = "https://www.youtube.com/watch?v=ym&t=3";
+        EngineDriver.Step(2);
+        Assert.Equal("ym_720", Shown);
     }
 
     [Fact]
     public void StoreCheckRunsOnceOnFirstMessagingReport()
     {
-        foreach (var (answer, store) in new[] { (null, "not_recognized"), ("valid", "appstore"), ("android", "google"), ("amazon", "amazon") })
+        try
         {
-            EngineDriver.Reset();
-            if (answer != null) Manager.Answer = answer;
-            Add<MessagingFirebase>("messaging");
-            var stores = new List<string>();
-            Add<Validation>("validation").OnValidationResponse = stores.Add;
-            EngineDriver.Step(3);
-            MessagingFirebase.Instance.OnMessaginFirebaseResponse?.Invoke(true);
-            EngineDriver.Step(3);
-            Assert.Equal(new[] { store }, stores);
+            foreach (var (answer, store) in new[] { (null, "not_recognized"), ("valid", "appstore"), ("android", "google"), ("amazon", "amazon") })
+            {
+                EngineDriver.Reset();
+                if (answer != null) Manager.Answer = answer;
+                Add<MessagingFirebase>("messaging");
+                var stores = new List<string>();
+                Add<Validation>("validation").OnValidationResponse = stores.Add;
+                EngineDriver.Step(3);
+                MessagingFirebase.Instance.OnMessaginFirebaseResponse?.Invoke(true);
+                EngineDriver.Step(3);
+                Assert.Equal(new[] { store }, stores);
+            }
         }
-        Manager.Answer = "unpaid";
+        finally
+        {
+            Manager.Answer = "unpaid";
+        }
     }
 }

@@ -282,13 +282,17 @@ public class WearTests : SceneTest
     }
 
     [Fact]
-    public void FlashersBlinkWhileAFigureRidesUntilTapped()
+    public void FlashersBlinkWhileAFigureRidesUntilTappedAndStopWhenAnythingLeaves()
     {
+        Add<MenuCanvas>("menu");
         var car = Slot(null, TagName.None, 5, 0);
+        car.gameObject.AddComponent<SpriteRenderer>().sortingOrder = 7;
         var fl = Add<SpriteRenderer>("flasher", car.transform);
         fl.enabled = false;
         car.gameObject.AddComponent<OnReceiveEnableLights>().flashers = new List<SpriteRenderer> { fl };
-        Fig(CT.DAD, true);
+        var f = Fig(CT.DAD);
+        f.gameObject.AddComponent<Rigidbody2D>();
+        Item<PickController>(0, -3);
         D.Step();
 
         Put(new Vector2(0, 2), new Vector2(5, 0));
@@ -298,8 +302,19 @@ public class WearTests : SceneTest
         Assert.False(fl.enabled);
         D.Run(0.5f);
         Assert.True(fl.enabled);
+        Assert.Equal(7, f.GetComponent<SpriteRenderer>().sortingOrder);
         D.Tap(new Vector2(5, 0));
         D.Run(2);
+        Assert.False(fl.enabled);
+        Put(new Vector2(5, 0), new Vector2(-5, 0));
+        Assert.Null(f.transform.parent);
+        Assert.Equal(0, f.GetComponent<SpriteRenderer>().sortingOrder);
+
+        Put(new Vector2(0, -3), new Vector2(5, 0));
+        D.Run(0.6f);
+        Assert.True(fl.enabled);
+        Put(new Vector2(5, 0), new Vector2(0, -3));
+        D.Run(1);
         Assert.False(fl.enabled);
     }
 }

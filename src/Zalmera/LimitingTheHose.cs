@@ -14,7 +14,6 @@ namespace Zalmera
             pc.OnWasAccepted += HandleWasAccepted;
             pc.OnWasRemoved += HandleLeftHolder;
             pc.OnWasDiscarded += HandleLeftHolder;
-            pc.OnMouseDrag += Update;
         }
 
         void Update()

@@ -34,8 +34,11 @@ namespace Zalmera
 		{
 			StopAllCoroutines();
 			
-			currentChar.OnMouseDown -= CharHandleMouseDown;
-			currentChar = null;
+			if (currentChar != null)
+			{
+				currentChar.OnMouseDown -= CharHandleMouseDown;
+				currentChar = null;
+			}
 			
 			foreach(SpriteRenderer sr in flashers)
 			{

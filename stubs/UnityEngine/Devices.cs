@@ -10,7 +10,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public Material material { get => instance ?? (instance = new Material()); set => instance = value; }
+        public Material material => instance ?? (instance = new Material());
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
@@ -47,15 +47,12 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
-    {
-        public virtual int width { get; protected set; }
-        public virtual int height { get; protected set; }
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
         Color[] pixels;
+        int width, height;
         public Texture2D(int width, int height) { Resize(width, height); }
         void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
@@ -110,11 +107,10 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public int particleCount { get; private set; }
-        public void Play() { isPlaying = true; particleCount = 1; }
+        public void Play() => isPlaying = true;
         public void Pause() => isPlaying = false;
         public void Stop() => isPlaying = false;
-        public void Clear() => particleCount = 0;
+        public void Clear() { }
     }
 
     public class AudioClip : Object
@@ -137,7 +133,6 @@ namespace UnityEngine
         public bool isPlaying => playing && (loop || clip == null || Time.time - started < clip.length);
         public void Play() { playing = true; started = Time.time; }
         public void Stop() => playing = false;
-        public void Pause() => playing = false;
     }
 
     public class Animator : Behaviour

@@ -209,7 +209,7 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None, A, S }
+    public enum KeyCode { A, S }
 
     public static class Input
     {
@@ -245,7 +245,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogException(Exception e) => EngineDriver.LogException(e);
     }
 
     public class YieldInstruction { }

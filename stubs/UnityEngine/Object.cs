@@ -76,7 +76,7 @@ namespace UnityEngine
             for (Type t = from.GetType(); t != null && !infrastructure.Contains(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (t.Assembly == typeof(Object).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField)))
-                        if (!f.IsNotSerialized) f.SetValue(to, CopyValue(f.GetValue(from), map));
+                        if (!f.IsDefined(typeof(NonSerializedAttribute))) f.SetValue(to, CopyValue(f.GetValue(from), map));
             if (from is Behaviour b) ((Behaviour)to).enabled = b.enabled;
         }
 
@@ -97,7 +97,7 @@ namespace UnityEngine
                 foreach (object e in l) n.Add(CopyValue(e, map));
                 return n;
             }
-            if (t.IsClass && t != typeof(string) && t.IsSerializable)
+            if (t.IsClass && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false))
             {
                 object n = Activator.CreateInstance(t, true);
                 CopyFields(v, n, map);

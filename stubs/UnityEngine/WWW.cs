@@ -20,11 +20,9 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             request = Fetch(url);
         }
 
-        public string url { get; }
         public bool isDone => request.IsCompleted;
         public byte[] bytes => isDone && !request.IsFaulted ? request.Result : new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);

@@ -26,48 +26,20 @@ public class CharacterTests : SceneTest
         menu.menuHeight = 2;
         layout = Add<MenuLayout>("characters", menu.transform);
         menu.layouts.Add(layout);
-        vis = Go("visibility");
-        vis.AddComponent<Visibiliti>();
-        vis.SetActive(false);
+        vis = Spot();
         alarm = Add<AlarmButton>("alarm");
         alarm.enabled = false;
     }
 
     CharController Fig(T type, float x, Transform parent = null)
     {
-        var go = Go("fig", parent, x, 1);
-        go.AddComponent<SpriteRenderer>();
-        go.AddComponent<PolygonCollider2D>();
-        go.AddComponent<Rigidbody2D>();
-        go.AddComponent<MenuLockItem>();
-        go.AddComponent<PickController>();
-        var c = go.AddComponent<CharController>();
-        c.ppPlay = Add<PingPongPlay>("body", go.transform);
-        foreach (var f in typeof(CharController).GetFields())
-            if (f.FieldType == typeof(CharController.CharContainer))
-            {
-                float hx = f.Name == "LeftHand" ? -1 : f.Name == "RightHand" ? 1 : 0;
-                var k = Add<Container>(f.Name, f.Name == "Feet" ? Go("legs", go.transform).transform : go.transform, hx);
-                if (hx != 0)
-                {
-                    Box(k.gameObject);
-                    k.tagName = hx < 0 ? TagName.CharHandL : TagName.CharHandR;
-                }
-                f.SetValue(c, new CharController.CharContainer { container = k, sitOffset = new Vector3(hx, -1), sleepOffset = new Vector3(0, 2) });
-            }
-        var cl = c.Outfit.container.gameObject.AddComponent<Clothing>();
-        cl.gameObject.AddComponent<SpriteRenderer>();
+        var c = Figure(type, x, parent, vis);
+        var cl = c.Outfit.container.GetComponent<Clothing>();
         cl.Standing = c.Standing = stand;
         cl.Sitting = c.Sitting = sit;
         cl.Sleeping = c.Sleeping = sleep;
-        Add<Container>("mask", go.transform).gameObject.AddComponent<MaskOnChar>();
-        Add<Container>("oxygen", go.transform).gameObject.AddComponent<OxygenCilinderSocket>();
-        var eyes = Add<EyeBlinking>("eyes", go.transform);
-        eyes.gameObject.AddComponent<SpriteRenderer>();
-        eyes.ClosedEyes = shut;
-        c.CharType = type;
+        c.GetComponentInChildren<EyeBlinking>().ClosedEyes = shut;
         c.alarmButton = alarm;
-        c.visibilityPrefab = vis;
         c.menuPosition = layout.transform;
         return c;
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zalmera;
@@ -22,12 +23,20 @@ public class MissionTests : SceneTest
 
     static string Look(PickController b) => b.transform.GetChild(0).gameObject.activeSelf + "," + b.transform.GetChild(1).gameObject.activeSelf;
 
+    // The camera starts at the Exterior place; the Mission place is at x 560.
     static ScreenChanging Screens(params T[] kinds)
     {
         Add<InputManager>("input");
-        Add<ScreenManager>("screens");
+        var sm = Add<ScreenManager>("screens");
+        sm.mainCamera = Go("camera").transform;
+        sm.mainCamera.position = new Vector3(-40, 0, -10);
+        sm.places = [new(-40, 0), new(-20, 0), new(0, 0), new(20, 0), new(560, 0)];
         Add<SoundManager>("sound");
-        Add<MenuCanvas>("menu");
+        var menu = Add<MenuCanvas>("menu");
+        menu.view = sm.mainCamera;
+        menu.viewSize = new Vector2(30, 10);
+        menu.menuHeight = 2;
+        menu.layouts.Add(Add<MenuLayout>("layout"));
         var sc = Add<ScreenChanging>("screen");
         sc.leftButton = Button(-5);
         sc.rightButton = Button(5);
@@ -53,6 +62,8 @@ public class MissionTests : SceneTest
         Add<Container>("bucket", Go("arm", boom.transform).transform);
         return t;
     }
+
+    static void Seen(float x, float y) => Assert.Equal(new Vector3(x, y, -10), ScreenManager.Instance.mainCamera.position);
 
     static void Parked(FireAmbulanceTruck t, Transform p, float l, float r)
     {
@@ -115,36 +126,37 @@ public class MissionTests : SceneTest
         Parked(mb.ambulanceTruck, mb.garageParking, 447.1f, 452.5f);
         Run(0.9f);
         At(T.Exterior);
+        Seen(-40, 0);
         Run(0.1f);
         At(T.Garage);
+        Seen(0, 0);
         Tap(P(5));
         Tap(P(20));
         Run(0.4f);
         At(T.Garage);
         Run(0.1f);
         At(T.Helipad);
+        Seen(20, 0);
         Assert.True(a.isOn);
     }
 
-    [Fact]
-    public void LetGoToMissionSendsTruckOut()
+    // The go button in the garage, with the fire truck parked (its ladder open, an item in the bucket) and a figure
+    // for each patient; the camera looks at the Garage place.
+    static LetGoToMission LetGo(T kind, CharController patient = null)
     {
-        var sc = Screens(T.Mission);
-        var menu = MenuCanvas.Instance;
-        menu.menuHeight = 2;
-        menu.layouts.Add(Add<MenuLayout>("layout"));
-        var gift = Add<Giftbar>("giftbar");
+        var sc = Screens(kind);
+        ScreenManager.Instance.SelectedScene = T.Garage;
+        ScreenManager.Instance.mainCamera.position = new Vector3(0, 0, -10);
+        Add<Giftbar>("giftbar");
         var go = Add<PickController>("letgo", null, 30).gameObject.AddComponent<LetGoToMission>();
-        var box = Box(go.gameObject);
+        Box(go.gameObject);
         go.screenChanger = sc;
         go.carPlace = Add<Animator>("carPlace").transform;
         var t = Truck(go.carPlace);
         var s = t.gameObject.AddComponent<EnableLightsAndSiren>();
         s.lights = [Add<SpriteRenderer>("flash")];
         s.siren = Clip("siren");
-        var k = t.GetComponentInChildren<Container>();
-        var item = Add<PickController>("item", k.transform);
-        item.transform.localScale = Vector3.one / 2;
+        Add<PickController>("item", t.GetComponentInChildren<Container>().transform).transform.localScale = Vector3.one / 2;
         var l = Add<Animator>("ladder", go.carPlace).gameObject.AddComponent<Ledder>();
         Box(l.gameObject);
         l.gameObject.AddComponent<PickController>();
@@ -156,18 +168,37 @@ public class MissionTests : SceneTest
         go.garageDoor.Anim = go.garageDoor.gameObject.AddComponent<Animator>();
         go.carAnimation = Add<Animator>("rig", null, 570);
         Go("seat", go.carAnimation.transform);
-        go.came = Go("camera").transform;
+        go.came = ScreenManager.Instance.mainCamera;
         go.house = Add<SpriteRenderer>("house");
         go.houeseSprites = [Img("h0"), Img("h1"), Img("h2")];
         go.rightSideBush = Add<SpriteRenderer>("bush");
         go.missionAssets = Go("assets").transform;
         go.cat = go.dog = Go("pet");
+        go.fire = Go("fire");
+        go.bicycle = Go("bicycle");
+        go.trash = Go("trash");
+        go.kid = go.grandma = go.mom = patient;
+        go.missionCollider = Go("missionCollider", null, 565, -2).transform;
         go.dummyPick = Go("dummy");
         go.backResetButton = Go("back");
         go.spwnedObjects = [];
+        return go;
+    }
+
+    [Fact]
+    public void LetGoToMissionSendsTruckOut()
+    {
+        var go = LetGo(T.Mission);
+        var menu = MenuCanvas.Instance;
+        var box = go.GetComponent<BoxCollider2D>();
+        var t = go.carPlace.GetComponentInChildren<FireAmbulanceTruck>();
+        var s = t.GetComponent<EnableLightsAndSiren>();
+        var k = t.GetComponentInChildren<Container>();
+        var item = k.GetComponentInChildren<PickController>();
+        var l = go.carPlace.GetComponentInChildren<Ledder>();
         Step();
         Tap(P(30));
-        Assert.False(box.enabled || menu.IsVisible || gift.gameObject.activeSelf || s.lights[0].enabled);
+        Assert.False(box.enabled || menu.IsVisible || Giftbar.Instance.gameObject.activeSelf || s.lights[0].enabled);
         Assert.True(s.GetComponentInChildren<AudioSource>().isPlaying);
         Run(1.1f);
         Assert.True(l.closed && k.IsEmpty && item.transform.localScale == Vector3.one);
@@ -182,8 +213,46 @@ public class MissionTests : SceneTest
         At(T.Mission);
         Assert.True(menu.IsVisible && box.enabled);
         Run(1.5f);
-        Assert.Equal(13, go.came.position.x, 0.3f);
+        Assert.Equal(573, go.came.position.x, 0.3f);
         Assert.Equal(-2, go.came.position.y);
         Assert.False(menu.isCameraMoving);
+    }
+
+    [Fact]
+    public void GarageMissionSetsFiresOnTheHouse()
+    {
+        var go = LetGo(T.Garage);
+        Step();
+        Tap(P(30));
+        Run(3);
+        At(T.Mission);
+        Assert.Equal(go.house.sprite == go.houeseSprites[0] ? 3 : 2, go.missionAssets.childCount);
+        Assert.All(go.missionAssets.Cast<Transform>(), f => Assert.Equal("fire", f.name));
+        Assert.Equal(go.house.sprite == go.houeseSprites[2] ? 9.78f : 9.32f, go.house.transform.localPosition.y);
+    }
+
+    // The patient stands on screen in the garage, or is stored in the menu, when the ambulance leaves.
+    [Theory]
+    [InlineData(0)]
+    [InlineData(100)]
+    public void AmbulanceBringsThePatientToTheMission(float x)
+    {
+        Add<GameManager>("game");
+        Add<EventsManager>("events");
+        var faces = Add<EmotionManager>("emotions");
+        faces.emotionUI = Go("emotionUI");
+        faces.faces = [Img("f0"), Img("f1"), Img("f2"), Img("f3"), Img("f4"), Img("f5")];
+        var c = Figure(CharController.CharacterType.BOY, x, null, Spot());
+        var go = LetGo(T.Exterior, c);
+        Step(2);
+        Assert.Equal(x == 0, c.gameObject.activeSelf);
+        Tap(P(30));
+        Run(3);
+        At(T.Mission);
+        Assert.True(c.gameObject.activeSelf);
+        Assert.Same(go.missionCollider, c.transform.parent);
+        Assert.Equal(new Vector3(8.4f, 4), c.transform.localPosition);
+        Assert.Equal(CharController.StanceTypes.STANDING, c.CurrentStance);
+        Assert.Same(faces.faces[5], c.GetComponentInChildren<EyeBlinking>().GetComponent<SpriteRenderer>().sprite);
     }
 }

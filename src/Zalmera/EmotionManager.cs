@@ -22,7 +22,7 @@ namespace Zalmera
 
         public void ChangeFace(int index)
         {
-            selectedCharacter.GetComponentInChildren<EyeBlinking>().GetComponent<SpriteRenderer>().sprite = faces[index];
+            selectedCharacter.GetComponentInChildren<EyeBlinking>(true).GetComponent<SpriteRenderer>().sprite = faces[index];
         }
 
         public void HideEmotionUI()

@@ -3,11 +3,14 @@ using UnityEngine;
 
 namespace Zalmera
 {
-    // Keeps which place of the station is shown; GoToScene changes it, after a delay if given.
+    // Keeps which place of the station is shown; GoToScene changes it, after a delay if given, and moves the camera
+    // there (places: one position per Scene.Type; the camera keeps its z).
     public class ScreenManager : MonoBehaviour
     {
         public static ScreenManager Instance;
         public Scene.Type SelectedScene;
+        public Transform mainCamera;
+        public Vector2[] places;
 
         void Awake()
         {
@@ -17,7 +20,7 @@ namespace Zalmera
         public void GoToScene(Scene.Type scene, float delay = 0)
         {
             if (delay <= 0)
-                SelectedScene = scene;
+                Show(scene);
             else
                 StartCoroutine(GoLater(scene, delay));
         }
@@ -25,7 +28,16 @@ namespace Zalmera
         IEnumerator GoLater(Scene.Type scene, float delay)
         {
             yield return new WaitForSeconds(delay);
+            Show(scene);
+        }
+
+        void Show(Scene.Type scene)
+        {
+            if (scene == SelectedScene)
+                return;
             SelectedScene = scene;
+            Vector2 place = places[(int)scene];
+            mainCamera.position = new Vector3(place.x, place.y, mainCamera.position.z);
         }
     }
 }

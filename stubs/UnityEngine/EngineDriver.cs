@@ -142,16 +142,21 @@ namespace UnityEngine
             Call(b, "Awake");
         }
 
-        internal static void HierarchyChanged(GameObject go)
+        // wasActive: the object was in the active hierarchy before the change; an enabled behaviour that leaves it gets OnDisable.
+        internal static void HierarchyChanged(GameObject go, bool wasActive)
         {
             bool active = go.activeInHierarchy;
             foreach (Component c in go.components.ToArray())
                 if (c is MonoBehaviour b)
                 {
                     if (active) Awaken(b);
-                    else b.StopAllCoroutines();
+                    else
+                    {
+                        b.StopAllCoroutines();
+                        if (wasActive && b.enabled) Call(b, "OnDisable");
+                    }
                 }
-            foreach (Transform child in go.transform.children.ToArray()) HierarchyChanged(child.gameObject);
+            foreach (Transform child in go.transform.children.ToArray()) HierarchyChanged(child.gameObject, wasActive && child.gameObject.activeSelf);
         }
 
         internal static void QueueDestroy(Object obj, float delay) => doomed.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));

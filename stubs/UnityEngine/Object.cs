@@ -43,7 +43,7 @@ namespace UnityEngine
             copy.transform.rotation = rotation;
             copy.transform.localScale = src.transform.localScale;
             copy.activeField = src.activeSelf;
-            EngineDriver.HierarchyChanged(copy);
+            EngineDriver.HierarchyChanged(copy, false);
             return (T)map[original];
         }
 
@@ -137,8 +137,9 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (activeField == value) return;
+            bool wasActive = activeInHierarchy;
             activeField = value;
-            EngineDriver.HierarchyChanged(this);
+            EngineDriver.HierarchyChanged(this, wasActive);
         }
 
         internal Component Attach(Type t)
@@ -290,6 +291,7 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             for (Transform t = p; t != null; t = t.parentField) if (t == this) return;
+            bool wasActive = gameObject.activeInHierarchy;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             parentField?.children.Remove(this);
@@ -302,7 +304,7 @@ namespace UnityEngine
                 Vector3 ps = p == null ? Vector3.one : p.lossyScale;
                 localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             }
-            EngineDriver.HierarchyChanged(gameObject);
+            EngineDriver.HierarchyChanged(gameObject, wasActive);
         }
 
         public void Translate(float x, float y, float z) => position += rotation * new Vector3(x, y, z);

@@ -152,6 +152,7 @@ public class DRARODORVideoPlayer : MonoBehaviour
         {
             Debug.Log("<b>Place a YoutubeStreamManager from the DollHouse menu.</b>");
             enabled = false;
+            yield break;
         }
 
         normalScale = transform.localScale;
@@ -232,10 +233,8 @@ public class DRARODORVideoPlayer : MonoBehaviour
             StartCoroutine(GetYTList(videoList));
         }
 
-        StartCoroutine(LoadThumbnail());
-
-        // Waits up to 3 seconds for the playlist request, so that autoPlay can start with the
-        // fetched videos already in the list.
+        // Waits up to 3 seconds for the playlist request, so that the thumbnail and autoPlay
+        // can use the fetched videos already in the list.
         while (gettingYTlist)
         {
             if (Time.time > timer)
@@ -246,10 +245,12 @@ public class DRARODORVideoPlayer : MonoBehaviour
             yield return null;
         }
 
+        StartCoroutine(LoadThumbnail());
+
         // Stop runs before Play so the surface shows the thumbnail rather than an empty material.
         Stop();
 
-        if (autoPlay)
+        if (autoPlay && videos.Count > 0)
         {
             Play();
         }
@@ -260,6 +261,7 @@ public class DRARODORVideoPlayer : MonoBehaviour
     // Force removal of delegates
     void OnDestroy()
     {
+        if (!mediaPlayer) return;
         mediaPlayer.OnEnd -= OnEnd;
         mediaPlayer.OnVideoError -= OnError;
         mediaPlayer.OnReady -= OnReady;
@@ -391,7 +393,7 @@ public class DRARODORVideoPlayer : MonoBehaviour
         }
         else
         {
-            currentVideo = videos.Count - 1;
+            currentVideo = ((allowedLength < videos.Count && allowedLength > 0) ? allowedLength : videos.Count) - 1;
         }
         if (play) Play();
     }
@@ -534,6 +536,7 @@ public class DRARODORVideoPlayer : MonoBehaviour
     // Draws the video in fullscreen
     public void FullScreen(bool fullScreen)
     {
+        if (!fullscreenBG) return;
         if (fullScreen)
         {
             // The aspect ratio comes from the object's scale. A scale of 1.6 by 0.9 gives 0.5625,

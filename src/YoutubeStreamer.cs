@@ -46,6 +46,7 @@ public class YoutubeStreamer : MonoBehaviour
     {
       Debug.Log("<b>Place a YoutubeStreamManager from the DollHouse menu.</b>");
       enabled = false;
+      return;
     }
 
     texYoutube = YoutubeVideo.Instance.backgroundImage;
@@ -73,6 +74,7 @@ public class YoutubeStreamer : MonoBehaviour
 
   void OnDestroy()
   {
+    if (!mediaPlayer) return;
     mediaPlayer.OnEnd -= OnEnd;
     mediaPlayer.OnVideoError -= OnError;
     mediaPlayer.OnReady -= OnReady;

@@ -60,6 +60,7 @@ public class CharacterTests : SceneTest
         bed.tagName = TagName.SleepingArea;
         Box(seat.gameObject);
         Box(bed.gameObject);
+        Box(Go("box", null, 7, 1)).gameObject.AddComponent<Container>().DoNotAcceptAnything = true;
         var c = Fig(T.DAD, 0);
         var states = new List<S>();
         c.OnChangeState += states.Add;
@@ -84,7 +85,7 @@ public class CharacterTests : SceneTest
         Assert.Equal(new Vector3(0, 2), c.Feet.container.transform.localPosition);
         EngineDriver.PointerUp();
         EngineDriver.Step();
-        Drop(6, 1, -4, 1);
+        Drop(6, 1, 7, 1);
         Assert.Equal(stand, look.sprite);
         Assert.Equal(0, c.transform.eulerAngles.z, 3);
         Assert.Equal(new Vector3(1, 0), c.RightHand.container.transform.localPosition);

@@ -48,8 +48,8 @@ public class FoodTests : SceneTest
         return smut;
     }
 
-    [Fact]
-    public void GrillCooksRawFoodInStagesAndEatingShrinksIt()
+    [Theory, InlineData(true), InlineData(false)]
+    public void GrillCooksRawFoodInStagesAndEatingShrinksIt(bool clip)
     {
         var plate = Slot(TagName.Plate, 0);
         var grill = Slot(TagName.Grill, 5, Go("stand").transform).gameObject.AddComponent<Grill>();
@@ -57,7 +57,7 @@ public class FoodTests : SceneTest
         coal.enabled = false;
         grill.burningCoal = Img("burn");
         grill.ps = grill.gameObject.AddComponent<ParticleSystem>();
-        grill.sound1 = Clip("s");
+        grill.sound1 = clip ? Clip("s") : null;
         var fe = Item<FoodElement>("meat", plate.transform);
         var bbq = fe.gameObject.AddComponent<Bbq>();
         var sr = Sr(bbq.gameObject, Img("raw"));
@@ -72,13 +72,13 @@ public class FoodTests : SceneTest
         EngineDriver.Drag(P(0, .4f), P(-5, 0));
         Move(P(-5, 0), P(5, 0));
         EngineDriver.Run(6.1f);
-        var heat = grill.transform.parent.GetComponentInChildren<AudioSource>();
-        Assert.True(heat.isPlaying && coal.enabled);
+        var heat = grill.transform.parent;
+        Assert.True(Playing(heat) == clip && coal.enabled);
         Assert.Equal(grill.burningCoal, coal.sprite);
         Assert.Equal(bbq.halfCooked, sr.sprite);
         Move(P(5, 0), P(0, 3));
         EngineDriver.Run(4.1f);
-        Assert.False(heat.isPlaying || coal.enabled || fe.enabled);
+        Assert.False(Playing(heat) || coal.enabled || fe.enabled);
         Assert.Equal(bbq.halfCooked, sr.sprite);
         Move(P(0, 3), P(5, 0));
         EngineDriver.Run(6.1f);
@@ -87,7 +87,7 @@ public class FoodTests : SceneTest
         Move(P(5, 0), P(0, 3));
         Move(P(0, 3), P(5, 0));
         EngineDriver.Run(2.1f);
-        Assert.False(heat.isPlaying);
+        Assert.False(Playing(heat));
         EngineDriver.Drag(P(5, 0), P(-5, 0));
         Move(P(-5, 0), P(-5, 5));
         Assert.Equal(1, fe.currentState);
@@ -97,8 +97,8 @@ public class FoodTests : SceneTest
         Assert.Equal(342, bbq.transform.eulerAngles.z, 1);
     }
 
-    [Fact]
-    public void BottlePoursUntilGlassFullOrBottleEmpty()
+    [Theory, InlineData(true), InlineData(false)]
+    public void BottlePoursUntilGlassFullOrBottleEmpty(bool clip)
     {
         var b = Item<Bottle>("bottle", null, 5);
         for (int i = 0; i < 3; i++) Sr(Go("c" + i, b.transform));
@@ -106,7 +106,7 @@ public class FoodTests : SceneTest
         b.liquid = Imgs(4);
         b.emptyDrink = Img("empty");
         b.broken_liquid = Img("bl");
-        b.sound1 = Clip("s");
+        b.sound1 = clip ? Clip("s") : null;
         var a = Glass(0);
         var g = Glass(-3);
         EngineDriver.Drag(P(5, 0), P(0, 0));
@@ -133,8 +133,8 @@ public class FoodTests : SceneTest
         Assert.False(b.transform.GetChild(1).gameObject.activeSelf);
     }
 
-    [Fact]
-    public void JuicePoursFromItsStartingStateUpTo4()
+    [Theory, InlineData(true), InlineData(false)]
+    public void JuicePoursFromItsStartingStateUpTo4(bool clip)
     {
         var b = Item<BottleJuice>("juice", null, 5);
         b.ps = b.gameObject.AddComponent<ParticleSystem>();
@@ -142,7 +142,7 @@ public class FoodTests : SceneTest
         b.liquidStates = Imgs(5);
         b.liquidSprite = Sr(b.gameObject);
         b.broken_liquid = Img("bl");
-        b.sound1 = Clip("s");
+        b.sound1 = clip ? Clip("s") : null;
         b.currentState = 2;
         var g = Glass(0);
         EngineDriver.Step();
@@ -177,14 +177,14 @@ public class FoodTests : SceneTest
         Assert.Equal(0, fe.currentState);
     }
 
-    [Fact]
-    public void ChipsBagOpensHandsOutChipsThenIsTrash()
+    [Theory, InlineData(true), InlineData(false)]
+    public void ChipsBagOpensHandsOutChipsThenIsTrash(bool clip)
     {
         var bag = Item<ChipsOpener>("bag");
         var sr = Sr(bag.gameObject, Img("closed"));
         bag.openedSprite = Img("open");
         bag.trashSprite = Img("trash");
-        bag.sound1 = Clip("s");
+        bag.sound1 = clip ? Clip("s") : null;
         var sp = Go("sp", bag.transform);
         sp.SetActive(false);
         var os = sp.AddComponent<ObjectSpawner>();
@@ -204,8 +204,8 @@ public class FoodTests : SceneTest
         Assert.Equal(bag.trashSprite, sr.sprite);
     }
 
-    [Fact]
-    public void CoffeeCupBreaksFromHighFallAndFades()
+    [Theory, InlineData(true), InlineData(false)]
+    public void CoffeeCupBreaksFromHighFallAndFades(bool clip)
     {
         var cup = Item<CoffeeCup>("cup", null, 0, 5);
         cup.gameObject.AddComponent<FoodElement>();
@@ -215,7 +215,7 @@ public class FoodTests : SceneTest
         var piece = Sr(Go("piece", cup.broken.transform));
         cup.broken.SetActive(false);
         cup.broken_liquid = Sr(cup.gameObject);
-        cup.sound1 = Clip("s");
+        cup.sound1 = clip ? Clip("s") : null;
         Slot(TagName.CharHandR, 5);
         Slot(TagName.Locker, 10);
         var ground = Go("ground");
@@ -235,7 +235,7 @@ public class FoodTests : SceneTest
         Assert.True(cup.notBroken.activeSelf);
         EngineDriver.Collide(cup.gameObject, ground);
         Assert.False(cup.notBroken.activeSelf);
-        Assert.True(cup.broken.activeSelf && cup.GetComponentInChildren<AudioSource>().isPlaying);
+        Assert.True(cup.broken.activeSelf && Playing(cup) == clip);
         EngineDriver.Run(3);
         Assert.InRange(piece.color.a, 0.3f, 0.7f);
         EngineDriver.Run(1.1f);

@@ -211,11 +211,12 @@ public class MissionTests : SceneTest
         Assert.Equal(1, go.missionAssets.childCount);
         Assert.Contains(go.house.sprite, go.houeseSprites);
         At(T.Mission);
-        Assert.True(menu.IsVisible && box.enabled);
+        Assert.True(menu.IsVisible && !box.enabled);
+        Tap(P(30));
         Run(1.5f);
-        Assert.Equal(573, go.came.position.x, 0.3f);
-        Assert.Equal(-2, go.came.position.y);
-        Assert.False(menu.isCameraMoving);
+        Assert.Equal(new Vector3(573, -2, -10), go.came.position);
+        Assert.False(menu.isCameraMoving || go.dummyPick.activeSelf);
+        Assert.True(box.enabled);
     }
 
     [Fact]

@@ -66,12 +66,12 @@ public class PropsTests : SceneTest
         Assert.Equal(1, s.volume);
     }
 
-    [Fact]
-    public void TapsToggleAlarmSoundsChairRoofDoorsAndLights()
+    [Theory, InlineData(true), InlineData(false)]
+    public void TapsToggleAlarmSoundsChairRoofDoorsAndLights(bool clip)
     {
         var alarm = Prop<AlarmButtonSound>();
-        alarm.sound1 = Snd("a", 0.03f);
-        alarm.sound2 = Snd("b", 0.03f);
+        alarm.sound1 = clip ? Snd("a", 0.03f) : null;
+        alarm.sound2 = clip ? Snd("b", 0.03f) : null;
         var chair = Prop<Chair>(2);
         var anim = chair.gameObject.AddComponent<Animator>();
         var lace = Prop<ControlRoomLace>(4);
@@ -86,20 +86,19 @@ public class PropsTests : SceneTest
         sw.light = Add<SpriteRenderer>("light");
         sw.switchOff.enabled = sw.light.enabled = false;
         sw.chandeliers = new List<PickController> { Prop<PickController>(8) };
-        sw.sound1 = Snd("click");
+        sw.sound1 = clip ? Snd("click") : null;
         EngineDriver.Step();
-        var s = Sounds(alarm);
         EngineDriver.Tap(P(0));
-        Assert.True(s[0].isPlaying && !s[1].isPlaying);
+        Assert.Equal(clip, Playing(alarm) && !Playing(alarm, 1));
         EngineDriver.Tap(P(2));
         EngineDriver.Tap(P(4));
         EngineDriver.Tap(P(6));
         Assert.Equal("Lower", anim.CurrentState);
         Assert.True(open.activeSelf && !shut.activeSelf);
         Assert.True(sw.light.enabled && sw.switchOff.enabled && !sw.switchOn.enabled);
-        Assert.True(Sounds(sw)[0].isPlaying);
+        Assert.Equal(clip, Playing(sw));
         EngineDriver.Tap(P(0));
-        Assert.True(s[1].isPlaying && !s[0].isPlaying);
+        Assert.Equal(clip, Playing(alarm, 1) && !Playing(alarm));
         EngineDriver.Tap(P(2));
         EngineDriver.Tap(P(4));
         EngineDriver.Tap(P(8));
@@ -108,15 +107,15 @@ public class PropsTests : SceneTest
         Assert.True(!sw.light.enabled && sw.switchOn.enabled);
     }
 
-    [Fact]
-    public void ClockTapStartsHandsLightsAndLoopNextTapStopsThem()
+    [Theory, InlineData(true), InlineData(false)]
+    public void ClockTapStartsHandsLightsAndLoopNextTapStopsThem(bool clip)
     {
         var clock = Prop<ClockFiretruck>();
         clock.secondHand = Go("s").transform;
         clock.minuteHand = Go("m").transform;
         clock.hourHand = Go("h").transform;
         clock.lights = Go("l").transform;
-        clock.loop = Snd("tick");
+        clock.loop = clip ? Snd("tick") : null;
         EngineDriver.Step();
         EngineDriver.Tap(P(0));
         Assert.False(clock.lights.gameObject.activeSelf);
@@ -124,7 +123,7 @@ public class PropsTests : SceneTest
         Assert.Equal(356, clock.minuteHand.localEulerAngles.z, 0.01);
         Assert.Equal(358, clock.hourHand.localEulerAngles.z, 0.01);
         Assert.InRange(clock.secondHand.localEulerAngles.z, 297, 300);
-        Assert.True(Sounds(clock)[0].isPlaying);
+        Assert.Equal(clip, Playing(clock));
         EngineDriver.Step(2);
         Assert.True(clock.lights.gameObject.activeSelf);
         EngineDriver.Tap(P(0));
@@ -132,7 +131,7 @@ public class PropsTests : SceneTest
         EngineDriver.Run(1);
         Assert.Equal(z, clock.secondHand.localEulerAngles.z);
         Assert.False(clock.lights.gameObject.activeSelf);
-        Assert.False(Sounds(clock)[0].isPlaying);
+        Assert.False(Playing(clock));
     }
 
     [Fact]
@@ -208,8 +207,8 @@ public class PropsTests : SceneTest
         Assert.Equal("Off", anim.CurrentState);
     }
 
-    [Fact]
-    public void HydrantOpensAndRunsUntilNextTapOrFiveSeconds()
+    [Theory, InlineData(true), InlineData(false)]
+    public void HydrantOpensAndRunsUntilNextTapOrFiveSeconds(bool clip)
     {
         var h = Prop<Hydrant>();
         h.mainCap = Go("main").transform;
@@ -217,7 +216,7 @@ public class PropsTests : SceneTest
         h.rightCap = Go("right").transform;
         var water = Add<ParticleSystem>("water");
         h.particles = new List<ParticleSystem> { water };
-        h.sound1 = Snd("water");
+        h.sound1 = clip ? Snd("water") : null;
         EngineDriver.Step();
         EngineDriver.Tap(P(0));
         EngineDriver.Run(0.2f);
@@ -225,16 +224,19 @@ public class PropsTests : SceneTest
         EngineDriver.Run(0.4f);
         Assert.Equal(270, h.mainCap.eulerAngles.z, 1.0);
         Assert.Equal(90, h.rightCap.eulerAngles.z, 1.0);
-        Assert.True(water.isPlaying && Sounds(h)[0].isPlaying);
+        Assert.True(water.isPlaying && Playing(h) == clip);
         EngineDriver.Tap(P(0));
-        Assert.False(water.isPlaying || Sounds(h)[0].isPlaying);
+        Assert.False(water.isPlaying || Playing(h));
         EngineDriver.Run(0.6f);
         Assert.Equal(0, h.leftCap.eulerAngles.z);
         EngineDriver.Tap(P(0));
         EngineDriver.Run(5.2f);
         Assert.True(water.isPlaying);
         EngineDriver.Run(0.4f);
-        Assert.False(water.isPlaying || Sounds(h)[0].isPlaying);
+        Assert.False(water.isPlaying || Playing(h));
+        EngineDriver.Tap(P(0));
+        EngineDriver.Run(0.6f);
+        Assert.True(water.isPlaying);
     }
 
     [Fact]
@@ -343,8 +345,8 @@ public class PropsTests : SceneTest
         Assert.Equal(Vector3.one, mask.transform.localScale);
     }
 
-    [Fact]
-    public void PhoneLiftedLightsIndicatorRingsAtGlassesAndRestsOnCradle()
+    [Theory, InlineData(true), InlineData(false)]
+    public void PhoneLiftedLightsIndicatorRingsAtGlassesAndRestsOnCradle(bool clip)
     {
         var cradle = Add<Container>("cradle");
         Box(cradle.gameObject);
@@ -357,27 +359,26 @@ public class PropsTests : SceneTest
         var look = phone.gameObject.AddComponent<SpriteRenderer>();
         look.sprite = Img("phone");
         phone.inHand = Img("hand");
-        phone.sound1 = Snd("ring");
-        phone.sound2 = Snd("lift");
+        phone.sound1 = clip ? Snd("ring") : null;
+        phone.sound2 = clip ? Snd("lift") : null;
         phone.rayCastFilter = 1;
         var glasses = Add<Container>("glasses", null, 6.3f);
         Box(glasses.gameObject);
         glasses.tagName = TagName.CharGlasses;
         EngineDriver.Step();
-        var s = Sounds(phone);
         EngineDriver.Drag(P(0), P(6));
         Assert.True(ind.indicatorOn.activeSelf && !ind.indicatorOff.activeSelf);
-        Assert.True(s[1].isPlaying && s[0].isPlaying);
+        Assert.Equal(clip, Playing(phone, 1) && Playing(phone));
         Assert.Equal(phone.inHand, look.sprite);
         Assert.Equal(-1, phone.transform.localScale.y);
         Move(3);
-        Assert.False(s[0].isPlaying);
+        Assert.False(Playing(phone));
         Assert.Equal(1, phone.transform.localScale.y);
         Move(6);
-        Assert.True(s[0].isPlaying);
+        Assert.Equal(clip, Playing(phone));
         Move(0);
         Up();
-        Assert.False(s[0].isPlaying);
+        Assert.False(Playing(phone));
         Assert.Equal(cradle.transform, phone.transform.parent);
         Assert.True(!ind.indicatorOn.activeSelf && ind.indicatorOff.activeSelf);
         Assert.Equal("phone", look.sprite.name);

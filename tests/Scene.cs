@@ -76,5 +76,12 @@ public abstract class SceneTest : System.IDisposable
         return c;
     }
 
+    // Whether the i-th sound object under c plays; a prop without clips has none.
+    protected static bool Playing(Component c, int i = 0)
+    {
+        var s = c.GetComponentsInChildren<AudioSource>();
+        return i < s.Length && s[i].isPlaying;
+    }
+
     protected static AudioClip Clip(string name, float seconds = 1) => AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false);
 }

@@ -133,8 +133,8 @@ public class WearTests : SceneTest
         Assert.Equal(Vector3.one, a.letGoToMssionButton.localScale);
     }
 
-    [Fact]
-    public void BinocularsShelfHandAndWorn()
+    [Theory, InlineData(true), InlineData(false)]
+    public void BinocularsShelfHandAndWorn(bool clip)
     {
         var f = Fig(CT.DAD);
         var pilot = Item<Helmet>(0, 0, f.Hat.container.transform);
@@ -146,7 +146,7 @@ public class WearTests : SceneTest
         var bl = Add<BinocularBlinking>("blink", b.transform);
         bl.eyes = b.eyes;
         bl.closedEyes = Img("closed");
-        sm.clips.Add(bl.sound1 = Clip("blink"));
+        if (clip) sm.clips.Add(bl.sound1 = Clip("blink"));
         D.Step();
 
         D.Drag(new Vector2(5, 0), Glasses);

@@ -57,7 +57,7 @@ namespace Zalmera
 			if (alreadyCalled == false)
 			{
 				alreadyCalled = true;
-				ac1.Play ();
+				ac1?.Play ();
 			}
 		}
 		void OnMouseUp ()
@@ -70,7 +70,7 @@ namespace Zalmera
 		{
 			// Cancels a running fade so the held sound continues at full volume.
 			StopAllCoroutines ();
-			ac1.Audio.volume = 1f;
+			if (ac1) ac1.Audio.volume = 1f;
 		}
 		void turnBlinking()
 		{
@@ -79,7 +79,7 @@ namespace Zalmera
 
 		IEnumerator muteSound()
 		{
-
+			if (!ac1) yield break;
 			yield return new WaitForSeconds (1.5f);
 
 			// Drops by 0.1 every 0.1 s, about nine steps, then stops and restores full volume for

@@ -35,6 +35,7 @@ namespace Zalmera
 
 		IEnumerator startAssend ()
 		{
+			if (!ac1) yield break;
 			audioVolume = 0;
 			ac1.Audio.volume = audioVolume;
 			ac1.Play();
@@ -51,6 +52,7 @@ namespace Zalmera
 
 		IEnumerator startFadeOut ()
 		{
+			if (!ac1) yield break;
 			audioVolume = 1;
 			ac1.Audio.volume = audioVolume;
 			// The second clip plays while the first, looping clip fades out.

@@ -30,12 +30,12 @@ namespace Zalmera
 		{
 			if(!isOn)
 			{
-				ac1.Play();
+				ac1?.Play();
 				isOn = !isOn;
 			}
 			else
 			{
-				ac2.Play();
+				ac2?.Play();
 				isOn = !isOn;
 			}
 		}

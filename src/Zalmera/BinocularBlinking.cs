@@ -44,7 +44,7 @@ namespace Zalmera
             // s per blink.
             eyes.transform.localPosition = new Vector3(eyes.transform.localPosition.x, eyes.transform.localPosition.y, -0.01f);
             eyes.sprite = closedEyes;
-            ac1.Play();
+            ac1?.Play();
             Invoke("enableOpenedEyes", 1.0f);
         }
 

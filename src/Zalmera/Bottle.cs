@@ -39,7 +39,7 @@ namespace Zalmera {
 			// Restore the child 1 sprite that Filling hides while pouring.
 			transform.GetChild(1).GetComponent<SpriteRenderer>().enabled = true;
 			lastContainerID = 0;
-			ac1.Stop();
+			ac1?.Stop();
 			ps.Pause();
 			ps.Clear();
 			transform.rotation = Quaternion.Euler(0, 0, 0);
@@ -56,7 +56,7 @@ namespace Zalmera {
 						lastContainerID = cont.GetHashCode();
 						glass = cont.GetComponentInParent<FoodElement>();
 						glass.foodStates = liquid;
-						ac1.Play();
+						ac1?.Play();
 						ps.Play();
 						StartCoroutine(Filling());
 					}

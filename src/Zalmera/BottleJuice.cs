@@ -40,7 +40,7 @@ namespace Zalmera {
 		void Reset () {
 			StopAllCoroutines();
 			lastContainerID = 0;
-			ac1.Stop();
+			ac1?.Stop();
 			ps.Pause();
 			ps.Clear();
 			transform.rotation = Quaternion.Euler(0, 0, 0);
@@ -57,7 +57,7 @@ namespace Zalmera {
 						lastContainerID = cont.GetHashCode();
 						glass = cont.GetComponentInParent<FoodElement>();
 						glass.foodStates = liquid;
-						ac1.Play();
+						ac1?.Play();
 						ps.Play();
 						StartCoroutine(Filling());
 					}

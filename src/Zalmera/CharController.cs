@@ -829,6 +829,7 @@ namespace Zalmera
             }
             else
             {
+                transform.rotation = Quaternion.identity;
                 ChangeStance(StanceTypes.STANDING);
                 
                 if (HoveringOver.GetComponent<SpriteRenderer>() != null)

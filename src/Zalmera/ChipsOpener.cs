@@ -32,8 +32,7 @@ namespace Zalmera {
 
 		void HandleMouseDown () {
 			if(!isOpen) {
-				// ac1 is null without sound1, so opening then throws.
-				ac1.Play ();
+				ac1?.Play ();
 				sr.sprite = openedSprite;
 				isOpen = true;
 				oj.gameObject.SetActive(true);

@@ -22,7 +22,7 @@ namespace Zalmera {
 			if(loop != null) {
 				ac = SoundManager.Instance.Init(SoundManager.SoundType.Effect, loop ? loop.name : "no sound", 1f, true, transform, true);
 			} else {
-				// Without a loop clip ac is null and clicking throws.
+				// Without a loop clip the clock runs silently.
 				ac = null;
 			}
 		}
@@ -33,9 +33,9 @@ namespace Zalmera {
 				SecondAnimation();
 				MinuteAnimation();
 				HourAnimation();
-				ac.Play();
+				ac?.Play();
 			} else {
-				ac.Stop();
+				ac?.Stop();
 				isOn = !isOn;
 				// Cancels all three Invoke chains at once.
 				CancelInvoke();

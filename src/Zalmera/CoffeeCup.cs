@@ -69,7 +69,7 @@ namespace Zalmera {
 			// Colliders on the NonGroundColliders layer never break it.
 			if(height - transform.position.y > 3 && col.gameObject.layer != LayerMask.NameToLayer("NonGroundColliders")) {
 				notBroken.SetActive(false);
-				ac1.Play();
+				ac1?.Play();
 				broken.SetActive(true);
 				// Disable moving and the collider so the broken pieces can't be picked up during
 				// the fade.

@@ -43,7 +43,7 @@ namespace Zalmera
         IEnumerator StartCooking(PickController pc)
         {
             yield return new WaitForSeconds(2f);
-            ac.Play();
+            ac?.Play();
             sr.enabled = true;
             yield return new WaitForSeconds(2f);
             sr.sprite = burningCoal;
@@ -54,7 +54,7 @@ namespace Zalmera
 
         private void HandleOnRemovedObject(PickController pc)
         {
-            ac.Stop();
+            ac?.Stop();
             CancelInvoke();
             // Stops any pending cooking and any earlier cool-down before starting a new one. The
             // coal sprite returns after 2 s and hides after 4 s.

@@ -43,13 +43,13 @@ namespace Zalmera
 			{
 				isOn = true;
 				Anim.Play(AnimatinName1);
-				ac1.Play();
+				ac1?.Play();
 			}
 			else
 			{
 				isOn = false;
 				Anim.Play(AnimatinName2);
-				ac1.Stop();
+				ac1?.Stop();
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace Zalmera
 		{
 			isOn = false;
 			Anim.Play(AnimatinName2);
-			ac1.Stop();
+			ac1?.Stop();
 			currentChar.OnMouseDown -= HandleMouseDownChar;
 			currentChar = null;
 		}
@@ -73,10 +73,9 @@ namespace Zalmera
 		{
 			isOn = false;
 			Anim.Play(AnimatinName2);
-			ac1.Stop();
-			// currentChar stays set here, so a later HandleRemoved can still unsubscribe. Removing
-			// a handler that is not attached does nothing.
-			currentChar.OnMouseDown -= HandleMouseDownChar;
+			ac1?.Stop();
+			// The handler stays attached until HandleRemoved, so each tap of the patient switches
+			// the monitor off.
 		}
 	}
 }

@@ -71,10 +71,11 @@ namespace Zalmera
 				ps.Play();
 			}
 			
-			ac1.Play();
+			ac1?.Play();
 
 			// Water runs for five seconds, then the caps close by themselves.
 			yield return new WaitForSeconds(5);
+			isOn = false;
 			StartCoroutine(CloseCaps());
 		}
 
@@ -86,7 +87,7 @@ namespace Zalmera
 				ps.Clear();
 			}
 
-			ac1.Stop();
+			ac1?.Stop();
 
 			float endTime = Time.time + 0.5f;
 			float minAngle = mainCap.eulerAngles.z;

@@ -60,8 +60,8 @@ namespace Zalmera {
         }
 
         private void HandleMouseDown() {
-            // The tap collider stays off until the end of OpenGarageDoor, so taps during the
-            // departure cannot start a second mission.
+            // The tap collider stays off until the departure ends (stopCoroutine, or the end of
+            // OpenGarageDoor when no mission starts), so taps meanwhile cannot start a second one.
             GetComponent<BoxCollider2D>().enabled = false;
             carPlace.GetComponentInChildren<EnableLightsAndSiren>().GoOnMissionWithAlarm();
             dummyPick.SetActive(true);
@@ -88,6 +88,8 @@ namespace Zalmera {
         void stopCoroutine() {
             MenuCanvas.Instance.isCameraMoving = false;             //Пока идет миссия камера от пользователя закреплена, для возможности движения нужно остановить миссию
             backResetButton.SetActive(true);
+            GetComponent<BoxCollider2D>().enabled = true;
+            dummyPick.SetActive(false);
 
             StopAllCoroutines();
         }
@@ -262,6 +264,7 @@ namespace Zalmera {
                 backResetButton.SetActive(false);
                 yield return null;
             }
+            came.position = endPos;
         }
 
         /// <summary>
@@ -342,6 +345,7 @@ namespace Zalmera {
                 carAnimation.Play("FirstMove");
                 StartCoroutine(setupHose());
                 Invoke("stopCoroutine", 1.5f);
+                yield break;
             }
             // Here the layout is chosen before the door opens, so currentChar is set before its
             // first use just below.
@@ -402,6 +406,7 @@ namespace Zalmera {
                 carAnimation.Play("FirstMove");
                 StartCoroutine(setupHose());
                 Invoke("stopCoroutine", 1.5f);
+                yield break;
             }
             // The Garage slot sends the fire truck to one of three fire layouts.
             if (screenChanger.missionsScenes[screenChanger.garagePanelNumerator] == Scene.Type.Garage) {
@@ -453,9 +458,9 @@ namespace Zalmera {
                 carAnimation.Play("FirstMove");
                 StartCoroutine(setupHose());
                 Invoke("stopCoroutine", 1.5f);
+                yield break;
             }
-            // This runs only after the chosen branch has finished its waits, which is at least two
-            // seconds after the tap.
+            // This runs only when no branch matched the slot.
             GetComponent<BoxCollider2D>().enabled = true;
             dummyPick.SetActive(false);
         }

@@ -38,14 +38,14 @@ namespace Zalmera
             // light is currently off, and the tap turns it on.
             if (switchOn.enabled)
             {
-                ac1.Play();
+                ac1?.Play();
                 switchOn.enabled = false;
                 switchOff.enabled = true;
                 light.enabled = true;
             }
             else
             {
-                ac1.Play();
+                ac1?.Play();
                 switchOn.enabled = true;
                 switchOff.enabled = false;
                 light.enabled = false;

@@ -37,7 +37,11 @@ namespace Zalmera
         private void HandleMouseUp()
         {
             // Releasing early stops the timer, ends the recording and plays back whatever was
-            // captured so far.
+            // captured so far. After a recording that ran to its end, releasing does nothing.
+            if (!isOn)
+            {
+                return;
+            }
             StopAllCoroutines();
             isOn = false;
             Microphone.End(null);

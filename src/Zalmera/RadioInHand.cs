@@ -49,8 +49,8 @@ namespace Zalmera {
 			pc.OnWasDiscarded += HandleWasDiscarded;
 			pc.OnMouseDrag += HandleDrag;
 
-			// ac1 and ac2 stay null unless both clips are set, so accepting or removing from a
-			// hand then throws.
+			// ac1 and ac2 stay null unless both clips are set, and the radio is then
+			// silent.
 			if(sound1 && sound2) {
 				ac1 = SoundManager.Instance.Init(SoundManager.SoundType.Effect, sound1 ? sound1.name : "no sound", 1f, false, transform, true);
 				ac2 = SoundManager.Instance.Init(SoundManager.SoundType.Effect, sound2 ? sound2.name : "no sound", 1f, false, transform, true);
@@ -109,7 +109,7 @@ namespace Zalmera {
 		void HandleWasAccepted (Container con) {
 			if(con.tagName == TagName.CharHandL || con.tagName == TagName.CharHandR) {
 				sr.sprite = inHandSprite;
-				ac1.Play();
+				ac1?.Play();
 				// Left and right hands mirror the tilt and x offset (-25 at 0.2, 25 at -0.2).
 				if(con.tagName == TagName.CharHandL) {
 					tr.localRotation = Quaternion.Euler(0, 0, -25);
@@ -126,7 +126,7 @@ namespace Zalmera {
 		void HandleWasRemoved (Container con) {
 			if(con.tagName == TagName.CharHandL || con.tagName == TagName.CharHandR) {
 				sr.sprite = defaultSprite;
-				ac2.Play();
+				ac2?.Play();
 				tr.localRotation = Quaternion.Euler(0, 0, 0);
 				inHand = false;
 			}

@@ -10,17 +10,18 @@ namespace Zalmera
 
         void Start()
         {
-            ac = SoundManager.Instance.Init(SoundManager.SoundType.Effect, sound.name, 1, true, transform, true);
+            if (sound)
+                ac = SoundManager.Instance.Init(SoundManager.SoundType.Effect, sound.name, 1, true, transform, true);
         }
 
         public void playSound()
         {
-            ac.Play();
+            ac?.Play();
         }
 
         public void stopSound()
         {
-            ac.Stop();
+            ac?.Stop();
         }
     }
 }

@@ -34,8 +34,8 @@ namespace Zalmera {
 			pc.OnWasDiscarded += HandleWasRemoved;
 
 			if(sound1 && sound2) {
-				// ac1 loops while held at the ear; both clips must be set or ac1 stays null and
-				// dragging throws.
+				// ac1 loops while held at the ear; unless both clips are set, the phone stays
+				// silent.
 				ac1 = SoundManager.Instance.Init(SoundManager.SoundType.Effect, sound1 ? sound1.name : "no sound", 1f, true, transform, true);
 				ac2 = SoundManager.Instance.Init(SoundManager.SoundType.Effect, sound2 ? sound2.name : "no sound", 1f, false, transform, true);
 			}
@@ -63,7 +63,7 @@ namespace Zalmera {
 			} else if(currGlasses == null) {
 				alreadyCalled = false;
 				isOver = false;
-				ac1.Stop();
+				ac1?.Stop();
 				transform.localScale = Vector3.one;
 			}
 
@@ -71,7 +71,7 @@ namespace Zalmera {
 			// releasing.
 			if(isOver && !alreadyCalled) {
 				alreadyCalled = true;
-				ac1.Play();
+				ac1?.Play();
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace Zalmera {
 				transform.localEulerAngles = Vector3.zero;
 			}
 			transform.localScale = Vector3.one;
-			ac1.Stop();
+			ac1?.Stop();
 			alreadyCalled = false;
 			isOver = false;
 		}
@@ -112,7 +112,7 @@ namespace Zalmera {
 
 		void HandleWasRemoved (Container con) {
 			if(con.tagName == TagName.PhoneContainer) {
-				ac2.Play();
+				ac2?.Play();
 			} else if(con.tagName == TagName.CharHandR) {
 				GetComponentInChildren<SpriteRenderer>().flipY = false;
 			}

@@ -178,8 +178,8 @@ public class PropsTests : SceneTest
         Assert.True(sw.otherSwitch.enabled);
     }
 
-    [Fact]
-    public void HeartMonitorRunsOnlyWithPatientAndStopsOnTapOrRemoval()
+    [Theory, InlineData(true), InlineData(false)]
+    public void HeartMonitorRunsOnlyWithPatientAndStopsOnTapOrRemoval(bool clip)
     {
         var bed = Add<Container>("bed", null, 5);
         Box(bed.gameObject, 2);
@@ -188,7 +188,7 @@ public class PropsTests : SceneTest
         var anim = mon.gameObject.AddComponent<Animator>();
         mon.AnimatinName1 = "On";
         mon.AnimatinName2 = "Off";
-        mon.sound1 = Snd("beep");
+        mon.sound1 = clip ? Snd("beep") : null;
         var patient = Prop<PickController>(0, Go("floor", null, 0, 3).transform);
         EngineDriver.Step();
         EngineDriver.Tap(P(0));
@@ -196,14 +196,14 @@ public class PropsTests : SceneTest
         Drop(P(0, 3), P(5));
         Assert.Equal(bed.transform, patient.transform.parent);
         EngineDriver.Tap(P(0));
-        Assert.True(mon.isOn && Sounds(mon)[0].isPlaying);
+        Assert.True(mon.isOn && Playing(mon) == clip);
         EngineDriver.Tap(P(5));
-        Assert.False(mon.isOn || Sounds(mon)[0].isPlaying);
+        Assert.False(mon.isOn || Playing(mon));
         Assert.Equal(bed.transform, patient.transform.parent);
         EngineDriver.Tap(P(0));
         Assert.True(mon.isOn);
         Drop(P(5), P(5, 3));
-        Assert.False(mon.isOn || Sounds(mon)[0].isPlaying);
+        Assert.False(mon.isOn || Playing(mon));
         Assert.Equal("Off", anim.CurrentState);
     }
 

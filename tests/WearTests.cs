@@ -225,8 +225,8 @@ public class WearTests : SceneTest
         Assert.Equal(0, cast.transform.eulerAngles.z, 2);
     }
 
-    [Fact]
-    public void SpeakerAndRadioTalkOverGlassesAndTakeTheirPose()
+    [Theory, InlineData(true), InlineData(false)]
+    public void SpeakerAndRadioTalkOverGlassesAndTakeTheirPose(bool clip)
     {
         var voices = Enumerable.Range(0, 8).Select(i => Clip("v" + i)).ToList();
         sm.clips.AddRange(voices);
@@ -261,7 +261,7 @@ public class WearTests : SceneTest
         radio.handSounds = voices;
         radio.rayCastFilter = ~0;
         radio.inHandSprite = Img("held");
-        sm.clips.AddRange(new[] { radio.sound1 = Clip("up"), radio.sound2 = Clip("down") });
+        if (clip) sm.clips.AddRange(new[] { radio.sound1 = Clip("up"), radio.sound2 = Clip("down") });
         radio.DefaultSize = new RadioInHand.BoxColliderSize { size = new Vector2(0.4f, 0.4f) };
         radio.OnClickSize = new RadioInHand.BoxColliderSize { size = new Vector2(1, 1) };
         D.Step();

@@ -119,6 +119,8 @@ public class CharacterTests : SceneTest
         Assert.Equal(90, b.transform.eulerAngles.z, 3);
         Assert.False(b.Outfit.container.gameObject.activeSelf);
         Assert.Equal(shut, b.GetComponentInChildren<EyeBlinking>().GetComponent<SpriteRenderer>().sprite);
+        Drop(4, 1, -7, 1);
+        Assert.True(b.Outfit.container.gameObject.activeSelf && !b.RightHand.container.DoNotAcceptAnything);
         Assert.Equal(S.SITTING, e.CurrentStance);
         Assert.False(c.gameObject.activeSelf);
         Assert.False(d.gameObject.activeSelf);

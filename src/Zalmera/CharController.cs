@@ -829,7 +829,10 @@ namespace Zalmera
             }
             else
             {
-                transform.rotation = Quaternion.identity;
+                if (CurrentStance == StanceTypes.SLEEPING)
+                {
+                    transform.rotation = Quaternion.identity;
+                }
                 ChangeStance(StanceTypes.STANDING);
                 
                 if (HoveringOver.GetComponent<SpriteRenderer>() != null)
@@ -868,9 +871,13 @@ namespace Zalmera
             Sprite s = null;
 
             // Both hands are turned on again first, so leaving sleep brings them back. Sleeping
-            // then turns them off again.
+            // then turns them off again. The outfit, legs and hand slots that a sleeping restore
+            // hides or closes come back the same way.
             LeftHand.container.gameObject.SetActive(true);
             RightHand.container.gameObject.SetActive(true);
+            Outfit.container.gameObject.SetActive(true);
+            Feet.container.transform.parent.gameObject.SetActive(true);
+            LeftHand.container.DoNotAcceptAnything = RightHand.container.DoNotAcceptAnything = false;
             
             switch (ChangeTo)
             {

@@ -81,8 +81,11 @@ public class FoodTests : SceneTest
         Assert.False(Playing(heat) || coal.enabled || fe.enabled);
         Assert.Equal(bbq.halfCooked, sr.sprite);
         Move(P(0, 3), P(5, 0));
+        Move(P(5, 0), P(0, 3));
+        Move(P(0, 3), P(5, 0));
         EngineDriver.Run(6.1f);
         Assert.Equal(bbq.fullCooked, sr.sprite);
+        Assert.True(coal.enabled);
         Assert.True(fe.enabled);
         Move(P(5, 0), P(0, 3));
         Move(P(0, 3), P(5, 0));

@@ -189,8 +189,9 @@ public class PropsTests : SceneTest
         mon.AnimatinName1 = "On";
         mon.AnimatinName2 = "Off";
         mon.sound1 = clip ? Snd("beep") : null;
-        var patient = Prop<PickController>(0, Go("floor", null, 0, 3).transform);
+        var patient = Prop<PickController>(0, bed.transform);
         EngineDriver.Step();
+        Drop(P(5), P(0, 3));
         EngineDriver.Tap(P(0));
         Assert.False(mon.isOn);
         Drop(P(0, 3), P(5));
@@ -366,6 +367,12 @@ public class PropsTests : SceneTest
         Box(glasses.gameObject);
         glasses.tagName = TagName.CharGlasses;
         EngineDriver.Step();
+        EngineDriver.Tap(P(0));
+        Assert.Equal("phone", look.sprite.name);
+        EngineDriver.PointerDown(P(0.3f));
+        EngineDriver.Step();
+        Assert.Equal(phone.inHand, look.sprite);
+        Up();
         EngineDriver.Drag(P(0), P(6));
         Assert.True(ind.indicatorOn.activeSelf && !ind.indicatorOff.activeSelf);
         Assert.Equal(clip, Playing(phone, 1) && Playing(phone));

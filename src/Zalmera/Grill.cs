@@ -31,8 +31,12 @@ namespace Zalmera
         {
             // The item must have a FoodElement. Cooking starts only while it is disabled, meaning
             // the item is not yet fully cooked.
+            // A cool-down still running from a lift is stopped first.
             if (!pc.GetComponent<FoodElement>().enabled)
+            {
+                StopAllCoroutines();
                 StartCoroutine(StartCooking(pc));
+            }
 
         }
 

@@ -65,7 +65,10 @@ namespace Zalmera
 			isOn = false;
 			Anim.Play(AnimatinName2);
 			ac1?.Stop();
-			currentChar.OnMouseDown -= HandleMouseDownChar;
+			if (currentChar != null)
+			{
+				currentChar.OnMouseDown -= HandleMouseDownChar;
+			}
 			currentChar = null;
 		}
 

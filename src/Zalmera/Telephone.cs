@@ -85,14 +85,18 @@ namespace Zalmera {
 		}
 
 		void HandleMouseUp () {
-			// Only straighten when it was dropped outside any container.
+			// Only straighten when it was dropped outside any container. Inside one, it takes
+			// that container's pose again, also after a plain tap.
 			if(gameObject.GetComponentInParent<Container>() == null) {
 				transform.localEulerAngles = Vector3.zero;
+			} else {
+				HandleWasAccepted(gameObject.GetComponentInParent<Container>());
 			}
 			transform.localScale = Vector3.one;
 			ac1?.Stop();
 			alreadyCalled = false;
 			isOver = false;
+			pc.RecalculateBounds();
 		}
 
 		void HandleWasAccepted (Container con) {

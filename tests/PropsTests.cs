@@ -30,7 +30,6 @@ public class PropsTests : SceneTest
     }
 
     static Vector2 P(float x, float y = 0) => new Vector2(x, y);
-    static AudioSource[] Sounds(Component c) => c.GetComponentsInChildren<AudioSource>();
     static void Move(float x, float y = 0) { EngineDriver.PointerMove(P(x, y)); EngineDriver.Step(); }
     static void Up() { EngineDriver.PointerUp(); EngineDriver.Step(); }
     static void Drop(Vector2 from, Vector2 to) { EngineDriver.Drag(from, to); Up(); }

@@ -76,10 +76,12 @@ public abstract class SceneTest : System.IDisposable
         return c;
     }
 
+    protected static AudioSource[] Sounds(Component c) => c.GetComponentsInChildren<AudioSource>();
+
     // Whether the i-th sound object under c plays; a prop without clips has none.
     protected static bool Playing(Component c, int i = 0)
     {
-        var s = c.GetComponentsInChildren<AudioSource>();
+        var s = Sounds(c);
         return i < s.Length && s[i].isPlaying;
     }
 

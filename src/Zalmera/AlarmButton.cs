@@ -179,9 +179,6 @@ namespace Zalmera
 
         IEnumerator scaleGoButton()
         {
-            Vector3 start = new Vector3(1f, 1f, 1f);
-            Vector3 endPos = new Vector3(1.2f, 1.2f, 1f);
-
             // |cos(4t)|/4 ranges from 0 to 0.25, so the scale swings between 1 and 1.25, e.g. 1.25
             // at t = 0, repeating every π/4 ≈ 0.79 s.
             float scale = Mathf.Abs(Mathf.Cos(Time.time * 4f)) / 4f;

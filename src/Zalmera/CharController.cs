@@ -117,7 +117,7 @@ namespace Zalmera
         private Clothing clothing; 
 
         LayerMask mask;
-        int ex;
+        int lastSortingOrder;
         bool wasEnabled;
 
         void Start()
@@ -261,7 +261,7 @@ namespace Zalmera
 
             if (!isDummy && visibilityPrefab != null)
             {
-                visibilityObject = Instantiate(visibilityPrefab, transform.position, Quaternion.identity) as GameObject;
+                visibilityObject = Instantiate(visibilityPrefab, transform.position, Quaternion.identity);
 
                 visibilityObject.transform.parent = transform;
 
@@ -298,8 +298,6 @@ namespace Zalmera
 
         public void VisChanged(bool visible)
         {
-            Container cont = GetComponentInParent<Container>();
-
             // A hide event for a figure that is already inactive is ignored, so the figure is
             // never stored twice and its saved state is never overwritten.
             if (!gameObject.activeInHierarchy && !visible)
@@ -490,11 +488,11 @@ namespace Zalmera
                 }
             }
 
-            // ex caches the last sorting order, so hand-held particle effects are re-sorted only
-            // when the order changes instead of every drag frame.
-            if (ex != pc.MainSprite.sortingOrder)
+            // Hand-held particle effects are re-sorted only when the sorting order changes, not
+            // every drag frame.
+            if (lastSortingOrder != pc.MainSprite.sortingOrder)
             {
-                ex = pc.MainSprite.sortingOrder;
+                lastSortingOrder = pc.MainSprite.sortingOrder;
                 ParticleSystemRenderer[] particleSystems = LeftHand.container.GetComponentsInChildren<ParticleSystemRenderer>();
 
                 foreach (var item in particleSystems)
@@ -781,21 +779,21 @@ namespace Zalmera
         #region Private Methodes
         void RefreshStance()
         {
-            Container cz = null;
+            Container parentContainer = null;
             if (transform.parent != null)
             {
-                cz = transform.parent.GetComponent<Container>();
+                parentContainer = transform.parent.GetComponent<Container>();
             }
 
-            if (cz != null)
+            if (parentContainer != null)
             {
                 // A seat counts only when it is single-occupancy and otherwise empty. A sleeping area always
                 // gives sleeping, even if it is occupied.
-                if (cz.tagName == TagName.SittingArea && !cz.AcceptMultipleObj && cz.transform.childCount == 1)
+                if (parentContainer.tagName == TagName.SittingArea && !parentContainer.AcceptMultipleObj && parentContainer.transform.childCount == 1)
                 {
                     ChangeStance(StanceTypes.SITTING);
                 }
-                else if (cz.tagName == TagName.SleepingArea)
+                else if (parentContainer.tagName == TagName.SleepingArea)
                 {
                     ChangeStance(StanceTypes.SLEEPING);
                 }

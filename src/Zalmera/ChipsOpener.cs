@@ -12,7 +12,7 @@ namespace Zalmera {
 
 		private PickController pc;
 		private SpriteRenderer sr;
-		private ObjectSpawner oj;
+		private ObjectSpawner spawner;
 		private bool isOpen;
 		private AudioController ac1;
 
@@ -20,9 +20,9 @@ namespace Zalmera {
 			pc = GetComponent<PickController>();
 			sr = GetComponentInChildren<SpriteRenderer>();
 			// The spawner is inactive until opened, so inactive children are included.
-			oj = GetComponentInChildren<ObjectSpawner>(true);
+			spawner = GetComponentInChildren<ObjectSpawner>(true);
 
-			oj.OnObjSpawn += HandleObjectSpawn;
+			spawner.OnObjSpawn += HandleObjectSpawn;
 			pc.OnMouseDown += HandleMouseDown;
 
 			if (sound1) {
@@ -35,12 +35,12 @@ namespace Zalmera {
 				ac1?.Play ();
 				sr.sprite = openedSprite;
 				isOpen = true;
-				oj.gameObject.SetActive(true);
+				spawner.gameObject.SetActive(true);
 			}
 		}
 
 		void HandleObjectSpawn (GameObject go) {
-			if(oj.nrOfSpawns <= 0) {
+			if(spawner.nrOfSpawns <= 0) {
 				sr.sprite = trashSprite;
 			}
 		}

@@ -95,9 +95,9 @@ namespace Zalmera {
         }
         void setup() {
             if (ScreenManager.Instance.SelectedScene == Scene.Type.Mission) { //Если мы перешли контринтуитивно из миссии в меню во время миссии - хоз или пожарка не будут вставать на место
-                var rope2 = carAnimation.GetComponentInChildren<RopeController>();
-                rope2.StartUp();
-                rope2.MoveRope(carAnimation.GetComponentInChildren<example>().transform.position);
+                var rope = carAnimation.GetComponentInChildren<RopeController>();
+                rope.StartUp();
+                rope.MoveRope(carAnimation.GetComponentInChildren<example>().transform.position);
             }
         }
 
@@ -106,19 +106,19 @@ namespace Zalmera {
             // The position given to Instantiate is world space, but the localPosition set next,
             // relative to missionAssets, is what decides placement. Spawned objects pile up in
             // spwnedObjects, and this class never clears them.
-            spwnedObj = Instantiate(cat, new Vector3(21.82f, 11.43f, -1f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(cat, new Vector3(21.82f, 11.43f, -1f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(21.82f, 11.43f, -1f);
             spwnedObjects.Add(spwnedObj);
         }
         void SetupPetMission1() {
             SetupHouse1();
-            spwnedObj = Instantiate(dog, new Vector3(29f, 13f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(dog, new Vector3(29f, 13f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(29f, 13f, 0f);
             spwnedObjects.Add(spwnedObj);
         }
         void SetupPetMission2() {
             SetupHouse2();
-            spwnedObj = Instantiate(cat, new Vector3(29.5f, 12.58f, -1f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(cat, new Vector3(29.5f, 12.58f, -1f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(29.5f, 12.58f, -1f);
             spwnedObjects.Add(spwnedObj);
         }
@@ -134,7 +134,7 @@ namespace Zalmera {
             currentChar = kid;
 
             trash.SetActive(true);
-            spwnedObj = Instantiate(bicycle, new Vector3(32.5f, 2.22f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(bicycle, new Vector3(32.5f, 2.22f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(32.5f, 2.22f, 0f);
             spwnedObjects.Add(spwnedObj);
             // HandleMouseDownChar is only called when a LimitingTheHose sits under the character.
@@ -156,7 +156,7 @@ namespace Zalmera {
             currentChar = grandma;
 
             trash.SetActive(true);
-            spwnedObj = Instantiate(bicycle, new Vector3(32.5f, 2.22f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(bicycle, new Vector3(32.5f, 2.22f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(32.5f, 2.22f, 0f);
             spwnedObjects.Add(spwnedObj);
             if (grandma.GetComponentInChildren<LimitingTheHose>() != null) {
@@ -177,7 +177,7 @@ namespace Zalmera {
             currentChar = mom;
 
             trash.SetActive(true);
-            spwnedObj = Instantiate(bicycle, new Vector3(32.5f, 2.22f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(bicycle, new Vector3(32.5f, 2.22f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(32.5f, 2.22f, 0f);
             spwnedObjects.Add(spwnedObj);
             if (mom.GetComponentInChildren<LimitingTheHose>() != null) {
@@ -195,31 +195,31 @@ namespace Zalmera {
 
         void SetupFireExtinguish0() {
             SetupHouse0();
-            spwnedObj = Instantiate(fire, new Vector3(27.74f, 12.36f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(fire, new Vector3(27.74f, 12.36f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(27.74f, 12.36f, 0f);
             spwnedObjects.Add(spwnedObj);
-            spwnedObj = Instantiate(fire, new Vector3(32.32f, 10.02f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(fire, new Vector3(32.32f, 10.02f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(32.32f, 10.02f, 0f);
             spwnedObjects.Add(spwnedObj);
-            spwnedObj = Instantiate(fire, new Vector3(36f, 7.28f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(fire, new Vector3(36f, 7.28f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(36f, 7.28f, 0f);
             spwnedObjects.Add(spwnedObj);
         }
         void SetupFireExtinguish1() {
             SetupHouse1();
-            spwnedObj = Instantiate(fire, new Vector3(27.74f, 10.46f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(fire, new Vector3(27.74f, 10.46f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(27.74f, 10.46f, 0f);
             spwnedObjects.Add(spwnedObj);
-            spwnedObj = Instantiate(fire, new Vector3(36.55f, 11.16f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(fire, new Vector3(36.55f, 11.16f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(36.55f, 11.16f, 0f);
             spwnedObjects.Add(spwnedObj);
         }
         void SetupFireExtinguish2() {
             SetupHouse2();
-            spwnedObj = Instantiate(fire, new Vector3(28.32f, 11.86f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(fire, new Vector3(28.32f, 11.86f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(28.32f, 11.86f, 0f);
             spwnedObjects.Add(spwnedObj);
-            spwnedObj = Instantiate(fire, new Vector3(36f, 8.85f, 0f), Quaternion.identity, missionAssets) as GameObject;
+            spwnedObj = Instantiate(fire, new Vector3(36f, 8.85f, 0f), Quaternion.identity, missionAssets);
             spwnedObj.transform.localPosition = new Vector3(36f, 8.85f, 0f);
             spwnedObjects.Add(spwnedObj);
         }
@@ -287,9 +287,9 @@ namespace Zalmera {
             // rides along in a shrunken state.
             if (screenChanger.missionsScenes[screenChanger.garagePanelNumerator] == Scene.Type.Mission) {
                 if (!carPlace.GetComponentInChildren<FollowMouseFiretruckBucket>().transform.GetChild(0).GetChild(0).GetComponent<Container>().IsEmpty) {
-                    var cc = carPlace.GetComponentInChildren<FollowMouseFiretruckBucket>().transform.GetChild(0).GetChild(0).GetComponent<Container>().GetComponentInChildren<PickController>();
-                    carPlace.GetComponentInChildren<FollowMouseFiretruckBucket>().transform.GetChild(0).GetChild(0).GetComponent<Container>().Discard(cc);
-                    cc.transform.localScale = Vector3.one;
+                    var bucketItem = carPlace.GetComponentInChildren<FollowMouseFiretruckBucket>().transform.GetChild(0).GetChild(0).GetComponent<Container>().GetComponentInChildren<PickController>();
+                    carPlace.GetComponentInChildren<FollowMouseFiretruckBucket>().transform.GetChild(0).GetChild(0).GetComponent<Container>().Discard(bucketItem);
+                    bucketItem.transform.localScale = Vector3.one;
                 }
 
                 // The door is opened only if closed, because HandleMouseDown toggles it. The wait
@@ -411,9 +411,9 @@ namespace Zalmera {
             // The Garage slot sends the fire truck to one of three fire layouts.
             if (screenChanger.missionsScenes[screenChanger.garagePanelNumerator] == Scene.Type.Garage) {
                 if (!carPlace.GetComponentInChildren<FollowMouseFiretruckBucket>().transform.GetChild(0).GetChild(0).GetComponent<Container>().IsEmpty) {
-                    var cc = carPlace.GetComponentInChildren<FollowMouseFiretruckBucket>().transform.GetChild(0).GetChild(0).GetComponent<Container>().GetComponentInChildren<PickController>();
-                    carPlace.GetComponentInChildren<FollowMouseFiretruckBucket>().transform.GetChild(0).GetChild(0).GetComponent<Container>().Discard(cc);
-                    cc.transform.localScale = Vector3.one;
+                    var bucketItem = carPlace.GetComponentInChildren<FollowMouseFiretruckBucket>().transform.GetChild(0).GetChild(0).GetComponent<Container>().GetComponentInChildren<PickController>();
+                    carPlace.GetComponentInChildren<FollowMouseFiretruckBucket>().transform.GetChild(0).GetChild(0).GetComponent<Container>().Discard(bucketItem);
+                    bucketItem.transform.localScale = Vector3.one;
                 }
 
 

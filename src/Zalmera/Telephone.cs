@@ -42,9 +42,9 @@ namespace Zalmera {
 		}
 
 		void HandleDrag () {
-			RaycastHit2D[] hit2 = Physics2D.RaycastAll((Vector2)transform.position, Vector2.down, 0, (int)rayCastFilter);
+			RaycastHit2D[] hits = Physics2D.RaycastAll(transform.position, Vector2.down, 0, rayCastFilter);
 			currGlasses = null;
-			foreach(var item in hit2) {
+			foreach(var item in hits) {
 				if(item.transform != null && item.transform.GetComponent<Container>() != null) {
 					if(item.transform.GetComponent<Container>().tagName == TagName.CharGlasses) {
 						currGlasses = item.transform.GetComponent<Container>();
